@@ -1,0 +1,40 @@
+namespace GameEvents
+{
+    /// <summary>
+    /// Asks for a rewarded video. ForceShow defaults to false, and data is passed along untouched
+    /// for the reward handler.
+    /// </summary>
+    public class ZAdShowRewardVideoEvent : ZGameEventBase< ZAdShowRewardVideoEvent>
+    {
+        public bool ForceShow { get; set;}
+        public object data = null;
+
+        public ZAdShowRewardVideoEvent()
+        {
+            ForceShow = false;
+        }
+
+        public static ZAdShowRewardVideoEvent Create(bool bForceShow, object data)
+        {
+            ZAdShowRewardVideoEvent evt = Create();
+            evt.ForceShow = bForceShow;
+            evt.data = data;
+            return evt;
+        }
+    }
+
+    /// <summary>
+    /// Carries the same opaque data back once the reward is granted.
+    /// </summary>
+    public class ZRewardAdFinishWithReward : ZGameEventBase<ZRewardAdFinishWithReward>
+    {
+        public object data = null;
+        public static ZRewardAdFinishWithReward Create(object data)
+        {
+            ZRewardAdFinishWithReward evt = Create();
+            evt.data = data;
+            return evt;
+        }
+    }
+
+}
