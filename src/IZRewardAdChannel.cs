@@ -6,6 +6,16 @@ using GoogleMobileAds.Api;
 using UnityEngine.Advertisements;
 
 /// <summary>
+/// Receives a channel's results; ZRewardAdManager passes them on as its own events.
+/// </summary>
+public interface IZRewardAdCallback
+{
+    void OnRewardAdLoaded(object sender, EventArgs e);
+    void OnRewardAdClosed(object sender, EventArgs e);
+    void OnRewardAdRewarded(object sender, ZRewardAdResult e);
+}
+
+/// <summary>
 /// Base for one rewarded-ad channel; Update and OnApplicationPause do nothing unless a channel
 /// overrides them.
 /// </summary>

@@ -12,6 +12,14 @@ public static class IapTableEntryExtension {
 		return entry.ProductIdentifierIos;
 	}
 
+	public static float GetPriceDollar(this ZTableIapStore.Entry entry) {
+		return entry.PriceDollar;
+	}
+
+	public static int GetFreeDays(this ZTableIapStore.Entry entry) {
+		return entry.SubscriptionFreeDays;
+	}
+
 	/// <summary>
 	/// Returns the first matching entry, or null if no entry's id for this platform matches.
 	/// </summary>

@@ -251,7 +251,7 @@ public class ZAdLogic : ZLogicBase
 				SHOW_AD_RESULT result = ShowRewardVideo(evt.ForceShow);
                 if(result != SHOW_AD_RESULT.SAR_OK)
                 {
-                    ZCommonMessageDialog dlg = ZCommonMessageDialog.Show();
+                    ZCommonMessageDialog dlg = ZCommonMessageDialog.Show(false);
                     dlg.messageLabel.text = GameUtils.Localization("TID_CODE_NO_VIDEO_DESC");
                     dlg.buttonOneLabel.text = GameUtils.Localization("TID_UI_OK");
                 }
@@ -333,7 +333,7 @@ public class ZAdLogic : ZLogicBase
 			m_RewardAdClosed = (sender, e) =>
 			{
 				m_lastAdFinishTime = DateTime.Now;
-				GetEventComp().Send(ZGameEvent.Create <GameEvents.ZRewardAdClosed>());
+				GetEventComp().Send(GameEvents.ZRewardAdClosed.Create());
 			};
 
 			m_RewardAdRewarded = (sender, e) =>
@@ -345,7 +345,7 @@ public class ZAdLogic : ZLogicBase
 
 			m_RewardAdLoaded = (sender, e) =>
 			{
-				GetEventComp().Send(ZGameEvent.Create <GameEvents.ZRewardAdLoaded>());
+				GetEventComp().Send(GameEvents.ZRewardAdLoaded.Create());
 			};
 		}
 
@@ -381,6 +381,16 @@ public class ZAdLogic : ZLogicBase
 		PAUSE_FOR_IAP,
 		PAUSE_FOR_CONTACTUS,
 		PAUSE_FOR_UNKNOWN
+	}
+
+	/// <summary>
+	/// Why a reward video is shown; carried by ZAdShowRewardVideoEvent.
+	/// </summary>
+	public enum ShowVideoReason
+	{
+		UNLOCK_IMAGE,
+		FREE_BOOSTER,
+		TURN_IMAGE
 	}
 
 	public enum SHOW_AD_RESULT

@@ -6,6 +6,13 @@ using DG.Tweening;
 using System.Text;
 using GameEvents;
 
+public enum ZenBannerAdState
+{
+    INITIAL,
+    CACHED,
+    NOFILL,
+}
+
 public class ZenBannerAdLoadedEventArgs : EventArgs
     {
         public ZBannerAdItem adItem;

@@ -144,7 +144,7 @@ public class ZCommonDebugDialog : ZComponentBase
 
     this.AddButton("DumpIAP All", () =>
     {
-      _logDict["iaprecord"] = Singleton<ZGameRuntime>.Instance.userIAPData.GenerateDebugInfo();
+      _logDict["iaprecord"] = Singleton<ZGameRuntime>.Instance.userIAPData.GenerateDebugInfo(0);
       UpdateDict();
     });
 
@@ -160,7 +160,7 @@ public class ZCommonDebugDialog : ZComponentBase
     });
     this.AddButton("ClearIAPRecord", () =>
     {
-      Singleton<ZGameRuntime>.Instance.userIAPData.Clear();
+      Singleton<ZGameRuntime>.Instance.userIAPData.Clear(true);
     });
     this.AddButton("WelcomeIAP", () =>
     {

@@ -6,6 +6,15 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
 
+/// <summary>
+/// Path of a FlyGameObject; Bezier is the default.
+/// </summary>
+public enum FlyCurveType
+{
+  Bezier,
+  Line,
+}
+
 public class ZCommonPromptLayer : ZComponentBase
 {
   public class PromptUnit

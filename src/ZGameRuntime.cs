@@ -24,6 +24,8 @@ public class ZGameRuntime : ZGameRuntimeBase<ZGameRuntime>
 		}
 	}
 
+	public ZUserSubscriptionData userSubscriptionData;
+
 	[HideInInspector]
 	public ZMainLoginDialog loginDialog;
 
@@ -197,6 +199,10 @@ public class ZGameRuntime : ZGameRuntimeBase<ZGameRuntime>
 		DestroyLoginDialog();
 
 		GetEventComp().Send<GameEvents.GameStart>();
+	}
+
+	public ZGameDialogBase ShowPromptPurchaseDialog() {
+		return Singleton<ZUIManager>.Instance.PushDialog("Main_Prompt_Purchase");
 	}
 
 	public void RateApp() {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using ZIAP;
 
 public class ZIAPManager : Singleton<ZIAPManager>, IStoreListener
 {

@@ -3,18 +3,22 @@
 /// 和一个代表完成状态的 isCompleted
 /// 
 /// </summary>
-public class ZImageLevelEntry : System.IComparable<ZImageLevelEntry>
+public class ZImageLevelEntry : ZImageListEntry, System.IComparable<ZImageLevelEntry>
 {
-	public int imageId = 0;
-	public bool isCompleted = false;
-
 	private ZTableImage.Entry _imageTblEntry = null;
+
+	/// <summary>
+	/// For the event and import entries, which keep their own data.
+	/// </summary>
+	protected ZImageLevelEntry ()
+	{
+	}
 
 	public ZImageLevelEntry (ZTableImage.Entry imageTblEntry, bool completed)
 	{
 		_imageTblEntry = imageTblEntry;
-		imageId = imageTblEntry.Id;
-		isCompleted = completed;
+		_imageId = imageTblEntry.Id;
+		_isCompleted = completed;
 	}
 
 	/// <summary>
@@ -39,7 +43,7 @@ public class ZImageLevelEntry : System.IComparable<ZImageLevelEntry>
     /// PaidMode 1 is locked behind purchase unless the user bought or unlocked this image with a
     /// video.
     /// </summary>
-    public bool IsNeedPurchaseToPlay
+    public override bool IsNeedPurchaseToPlay
     {
         get
         {
@@ -54,13 +58,13 @@ public class ZImageLevelEntry : System.IComparable<ZImageLevelEntry>
         }
     }
 
-	public bool IsNew {
+	public override bool IsNew {
 		get {
 			return false;
 		}
 	}
 
-    public bool IsNeedShowPurchaseMark
+    public override bool IsNeedShowPurchaseMark
     {
         get {
 			return IsWatchVideoToPlay || IsNeedPurchaseToPlay;
@@ -70,7 +74,7 @@ public class ZImageLevelEntry : System.IComparable<ZImageLevelEntry>
     /// <summary>
     /// PaidMode 2 is locked behind a video under the same exemptions.
     /// </summary>
-    public bool IsWatchVideoToPlay
+    public override bool IsWatchVideoToPlay
     {
         get {
             if (Singleton<ZGameRuntime>.Instance.userData.AlreadyPurchased)
@@ -85,7 +89,7 @@ public class ZImageLevelEntry : System.IComparable<ZImageLevelEntry>
 		}
 	}
 
-	public int Group {
+	public override int Group {
 		get {
 			return _imageTblEntry.Group;
 		}
@@ -96,7 +100,7 @@ public class ZImageLevelEntry : System.IComparable<ZImageLevelEntry>
 		return _imageTblEntry.PaidMode;
 	}
 
-	public int GetOrder()
+	public override int GetOrder()
 	{
 		return _imageTblEntry.Order;
 	}
@@ -106,6 +110,24 @@ public class ZImageLevelEntry : System.IComparable<ZImageLevelEntry>
 			return _imageTblEntry;
 		}
 	}
+
+	public override string EventName { get { return string.Empty; } }
+	public override int PaidMode { get { return GetPaidMode(); } }
+	/// <summary>
+	/// Missing ids count as zero shows.
+	/// </summary>
+	public override int ShowCount
+	{
+		get
+		{
+			var dic = Singleton<ZGameRuntime>.Instance.userData.ShowImageIdCountDic;
+			if (dic.ContainsKey(imageId)) return dic[imageId];
+			return 0;
+		}
+	}
+	public override int CDTime { get { return 0; } }
+	public override bool UnLocked { get { return true; } }
+	public override bool Opened { get { return true; } }
 
 	/// <summary>
 	/// The level file is named after the image id alone.

@@ -18,6 +18,12 @@ public class ZImageLevelList
 
 	private List<ZImageLevelEntry> mImageLevelEntries = null;
 
+	public List<ZImageLevelEntry> ImageListEntries {
+		get {
+			return mImageLevelEntries;
+		}
+	}
+
 	public ZImageLevelEntry GetItemDataByIndex (int idx)
 	{
 		return mImageLevelEntries [idx];

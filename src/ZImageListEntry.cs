@@ -35,7 +35,7 @@ public abstract class ZImageListEntry
     public abstract bool Opened { get; }
 }
 
-public class ZImageImportEntry : ZImageListEntry
+public class ZImageImportEntry : ZImageLevelEntry
 {
     public ZImageImportEntry(int id, bool completed)
     {
@@ -95,7 +95,7 @@ public class ZImageImportEntry : ZImageListEntry
 /// Holiday picture backed by an image table row; lock state comes from the shared festival event
 /// data.
 /// </summary>
-public class ZImageEventEntry : ZImageListEntry
+public class ZImageEventEntry : ZImageLevelEntry
 {
     ZUserFestivalEventData _festivalData;
     ZTableImage.Entry _imageTblEntry;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 public class ZImageListManager : Singleton<ZImageListManager> {
 	public static int ALL_IMAGE_INDEX = 0;
@@ -11,6 +12,12 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 	/// </summary>
 	private ZImageLevelList[] mImageList = new ZImageLevelList[2];
 	private ZUserData mUserData = null;
+	/// <summary>
+	/// Menu state per page (MenuState or a group id) and the page's list filtered by it.
+	/// </summary>
+	private int[] mPageMenuState = new int[2];
+	private ZImageLevelList[] mShownList = new ZImageLevelList[2];
+	private Dictionary<string, ZImageLevelList> mEventLists = new Dictionary<string, ZImageLevelList>();
 
 	/// <summary>
 	/// Builds the image lists from the image table and the user data.
@@ -62,7 +69,113 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 		if (index < 0 || index >= mImageList.Length) {
 			return null;
 		}
-		return mImageList [index];
+		if (mPageMenuState [index] == (int)MenuState.ALL) {
+			return mImageList [index];
+		}
+		if (mShownList [index] == null) {
+			int state = mPageMenuState [index];
+			mShownList [index] = new ZImageLevelList (mImageList [index].ImageListEntries.FindAll (e => IsInMenuState (e, state)));
+			mShownList [index].IsCompletedImageList = mImageList [index].IsCompletedImageList;
+		}
+		return mShownList [index];
+	}
+
+	/// <summary>
+	/// COMPLETED keeps finished pictures, MINE imported ones, any other state the pictures of
+	/// that group.
+	/// </summary>
+	private bool IsInMenuState (ZImageLevelEntry entry, int state)
+	{
+		if (entry == null) {
+			return false;
+		}
+		if (state == (int)MenuState.COMPLETED) {
+			return mUserData.IsImageFinished (entry.imageId);
+		}
+		if (state == (int)MenuState.MINE) {
+			return entry.imageType == ImageType.IMPORT;
+		}
+		return entry.Group == state;
+	}
+
+	public void SetPageMenuState (int page, int state)
+	{
+		mPageMenuState [page] = state;
+		mShownList [page] = null;
+	}
+
+	/// <summary>
+	/// The group title text id of a menu state.
+	/// </summary>
+	public string GetTagMenuNmae (int state)
+	{
+		var group = ZTableManager.Instance.GetGroupByID (state);
+		return group != null ? group.Title : string.Empty;
+	}
+
+	/// <summary>
+	/// The Resources path of a menu state's group icon.
+	/// </summary>
+	public string GetTagMenuImageNmae (int state)
+	{
+		var group = ZTableManager.Instance.GetGroupByID (state);
+		return group != null ? group.Icon : string.Empty;
+	}
+
+	/// <summary>
+	/// The pictures of a holiday event, whose image rows name picSource in their event column,
+	/// in table order; built once per source.
+	/// </summary>
+	public ZImageLevelList GetImageEventList (string picSource)
+	{
+		ZImageLevelList list;
+		if (mEventLists.TryGetValue (picSource, out list)) {
+			return list;
+		}
+		var entries = new List<ZImageLevelEntry> ();
+		foreach (var imageTableEntry in ZTableManager.Instance.GetImage ().entries) {
+			if (imageTableEntry.Event == picSource) {
+				entries.Add (new ZImageEventEntry (imageTableEntry, mUserData.IsPaintedImage (imageTableEntry.Id)));
+			}
+		}
+		entries = entries.OrderBy (e => e.GetOrder ()).ToList ();
+		for (int i = 0; i < entries.Count; i++) {
+			entries [i].assignIndex (i);
+		}
+		list = new ZImageLevelList (entries);
+		mEventLists [picSource] = list;
+		return list;
+	}
+
+	/// <summary>
+	/// Pictures that a reward video unlocks and that are still locked.
+	/// </summary>
+	private List<ZImageLevelEntry> GetVideoFeatureEntries ()
+	{
+		return mImageList [ALL_IMAGE_INDEX].ImageListEntries.FindAll (e => e.IsWatchVideoToPlay);
+	}
+
+	public bool HasVideoFeatureLevel ()
+	{
+		return GetVideoFeatureEntries ().Count > 0;
+	}
+
+	public ZImageListEntry RandomVideoFeatureEntry ()
+	{
+		var entries = GetVideoFeatureEntries ();
+		if (entries.Count == 0) {
+			return null;
+		}
+		return entries [Random.Range (0, entries.Count)];
+	}
+
+	/// <summary>
+	/// Puts a newly imported picture, whose id is new, at the top of the painted list.
+	/// </summary>
+	public void LoadNewImportedImage (int imageId)
+	{
+		mImageList [PAINTED_IMAGE_INDEX].AddImageEntry (new ZImageImportEntry (imageId, false));
+		mShownList [PAINTED_IMAGE_INDEX] = null;
 	}
 
 	/// <summary>
@@ -78,6 +191,7 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 		// AddImageEntry ignores null, so an id not in the table is saved but never listed and
 		// still raises the event.
 		mImageList [PAINTED_IMAGE_INDEX].AddImageEntry (mImageList [ALL_IMAGE_INDEX].FindImageEntryById (imageId));
+		mShownList [PAINTED_IMAGE_INDEX] = null;
 		GetEventComp ().Send (GameEvents.PaintedImageAdded.Create (imageId));
 	}
 

@@ -71,7 +71,7 @@ public class ZImportImageLogic : ZLogicBase
         rt.GetWorldCorners(corners);
         float screenWidth = Screen.width;
         float screenHeight = Screen.height;
-        ZMainWaitingDialog.ShowWaiting(null, false);
+        ZMainWaitingDialog.ShowWaiting(null);
         ZPlatformUtils.Instance.ReadGalleryImage(ReadImagePath,
             corners[0].x / screenWidth,
             corners[2].x / screenWidth,
@@ -108,7 +108,7 @@ public class ZImportImageLogic : ZLogicBase
     private int SaveLevel(Texture2D tex)
     {
         ZPixelLevel.LevelData levelData = new ZPixelLevel.LevelData();
-        levelData.InitWithTexture(tex, false);
+        levelData.InitWithTexture(tex);
         levelData.uuid = DateTime.Now.ToString("yyyyMMddHHmmss");
 
         string dir = Singleton<ZPixelLevelManager>.Instance.ImportLevelPath;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
-using ZGameEditor.UI;
 using SuperScrollView;
 
 public static class GameConfigTableEntryExtension

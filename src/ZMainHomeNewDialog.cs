@@ -170,7 +170,7 @@ public class ZMainHomeNewDialog : ZGameDialogBase
     public override void OnBackKey() {
         // Back on the first tab asks to quit; on any other tab it returns to the first tab.
         if (menuPageIndex == 0) {
-            GetEventComp().Send(GameEventBase<GameEvents.GameAskForQuit>.Create());
+            GetEventComp().Send(ZGameEventBase<GameEvents.GameAskForQuit>.Create());
         }
         else {
             OnClickMenu(0);

@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public class ZMainIapWelcomeDialog : ZGameDialogBase
 {
-    void Start()
+    public virtual void Start()
     {
         // Any purchase result, verified or failed, closes the offer.
         GetEventComp().Listen<GameEvents.IAP_PurchaseVerified>((GameEvents.IAP_PurchaseVerified evt) => {

@@ -257,7 +257,7 @@ public class ZMainListViewItem : ZComponentBase
         {
             transform.localScale = new Vector3(0, 0, 1);
             GameUtils.Delay(this, 0.05f * animIndex, () => {
-                PlayAnimation("Item_appear");
+                PlayAnimation("Item_appear", null);
             });
         }
         else

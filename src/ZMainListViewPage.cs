@@ -23,6 +23,14 @@ public class ZMainListViewPage : ZComponentBase
     int mShowCreateAnimStartIndex = 0;
     int _pageIndex = 0;
     bool mIsHorizenDraging = false;
+    /// <summary>
+    /// Heights set in the prefab: the feature area above the list and the top item; the top
+    /// button shows once the list is scrolled past mTopItemHeight.
+    /// </summary>
+    public float mFeaturePageViewHeight;
+    public float mTopItemHeight;
+    public GameObject mTopButtonObj;
+    float mListBottom = float.NaN;
 
     public void Init(int pageIndex)
     {
@@ -48,20 +56,64 @@ public class ZMainListViewPage : ZComponentBase
         mLoopListView.mOnParentEndDragAction = OnEndDrag;
         mLoopListView.InitListView(count, OnGetItemByIndex);
         var rectTransform = GetComponent<RectTransform>();
+        mLoopListView.ScrollRect.onValueChanged.AddListener((pos) => OnScrollValueChanged());
+        ListenOnEvents();
+        InitSubClass();
     }
 
-    private void Refresh()
+    /// <summary>
+    /// Set-up of a page subclass, run at the end of Init.
+    /// </summary>
+    protected virtual void InitSubClass()
+    {
+    }
+
+    public virtual void OnScrollValueChanged()
+    {
+        if (mTopButtonObj != null)
+        {
+            mTopButtonObj.SetActive(mLoopListView.ScrollRect.content.anchoredPosition.y > mTopItemHeight);
+        }
+    }
+
+    public void ReSetContentPosition(float posY)
+    {
+        mLoopListView.ScrollRect.StopMovement();
+        mLoopListView.ScrollRect.content.anchoredPosition = new Vector2(mLoopListView.ScrollRect.content.anchoredPosition.x, posY);
+    }
+
+    /// <summary>
+    /// Raises the bottom of the list by the banner height while a banner shows, as the home
+    /// dialog does with its bottom bar.
+    /// </summary>
+    public void HandleBanner(bool show)
+    {
+        RectTransform listRect = mLoopListView.GetComponent<RectTransform>();
+        if (float.IsNaN(mListBottom))
+        {
+            mListBottom = listRect.offsetMin.y;
+        }
+        float adHeight = ZPlatformUtils.Instance.ConvertAdSize(ZGameDialogBase.IsIphoneX() ? 60 : 42);
+        listRect.offsetMin = new Vector2(listRect.offsetMin.x, show ? mListBottom + adHeight : mListBottom);
+    }
+
+    protected void Refresh(bool resetCount = false)
     {
         mImageLevelList = Singleton<ZImageListManager>.Instance.GetImageList(_pageIndex);
         mListItemTotalCount = mImageLevelList.Count;
         mEmptyPlaceholder.SetActive(mListItemTotalCount <= 0);
-        // The row count is not reset here, so a changed picture count only changes which cells are
-        // hidden in the existing rows.
+        // Unless resetCount is set, the row count is not reset here, so a changed picture count
+        // only changes which cells are hidden in the existing rows.
+        if (resetCount)
+        {
+            SetListItemTotalCount(mListItemTotalCount);
+            return;
+        }
         mLoopListView.RefreshAllShownItem();
     }
 
 
-    void Start()
+    protected virtual void ListenOnEvents()
     {
         GetEventComp().Listen<GameEvents.RefreshImagePageItems>(delegate (GameEvents.RefreshImagePageItems evt)
         {

@@ -11,6 +11,10 @@ public class ZMainPromptPurchase : ZPurchaseDialogBase
 
 	public Text _buttonTxt;
 	public Text _purchasePrice;
+	/// <summary>
+	/// Purchase source sent with IAP_SetEnv: "game" for a picture, or the InitBy* source.
+	/// </summary>
+	string _envSource = "game";
 	// Use this for initialization
 	void Start ()
 	{
@@ -54,7 +58,22 @@ public class ZMainPromptPurchase : ZPurchaseDialogBase
 		// Sends the purchase request and then the environment tag naming the current image.
 		GetEventComp().Send(GameEvents.IAP_Purchase.Create(
 					ZPurchaseLogic.PRODUCT_UNLIMITACCESS_1WEEK_ID, ZPurchaseLogic.PurchaseCondition.COMMON));
-		GetEventComp().Send(GameEvents.IAP_SetEnv.Create("game", levelEntry.imageId));
+		GetEventComp().Send(GameEvents.IAP_SetEnv.Create(_envSource, levelEntry != null ? levelEntry.imageId : 0));
+	}
+
+	public void InitByNoAds()
+	{
+		_envSource = "noads";
+	}
+
+	public void InitByBooster(string boosterId)
+	{
+		_envSource = "booster";
+	}
+
+	public void InitByEvent()
+	{
+		_envSource = "event";
 	}
 
 	public void OnRestorePurchase()

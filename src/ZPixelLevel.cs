@@ -249,6 +249,10 @@ public class ZPixelLevel
         return ColorOfBrush(CurrentBrush).RGBA();
     }
 
+	public short GetBrush(PixelIndex p){
+		return GetBrush(p.x, p.y);
+	}
+
 	public short GetBrush(int x, int y){
 		int index = x * Width + y;
 		if (index >= _data.raw.Length) {

@@ -22,6 +22,20 @@ public class ZPixelLevelManager : Singleton<ZPixelLevelManager>
 		get;
 	}
 
+	/// <summary>
+	/// Imported levels live apart from the progress saves, which are also named id.bytes.
+	/// </summary>
+	public string ImportLevelPath {
+		get { return Application.persistentDataPath + "/import"; }
+	}
+
+	/// <summary>
+	/// Import ids start at 20000, so ZImageImportEntry orders them from 10000 down.
+	/// </summary>
+	public int GetImportIdByIndex(int index) {
+		return 20000 + index;
+	}
+
 	public bool Init(){
         return true;
 	}

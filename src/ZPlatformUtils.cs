@@ -77,7 +77,7 @@ public abstract class ZPlatformUtils
 	/// Lowercase letters only; 26^len combinations, e.g. 26^4 = 456976 for len 4. A new time-seeded
 	/// Random per call can repeat output for calls close together.
 	/// </summary>
-	protected string GenUUID(int len)
+	public string GenUUID(int len)
 	{
 		var s = new System.Text.StringBuilder(len);
 		var rnd = new System.Random();
@@ -89,6 +89,38 @@ public abstract class ZPlatformUtils
 		}
 
 		return s.ToString();
+	}
+
+	/// <summary>
+	/// The device id, as GetUUID gives it.
+	/// </summary>
+	public string DevId
+	{
+		get { return GetUUID(); }
+	}
+
+	/// <summary>
+	/// The store the build is deployed to, as the IAP servers name it.
+	/// </summary>
+	public virtual string GetDeployPlatform()
+	{
+		return GetPlatform().ToLower();
+	}
+
+	/// <summary>
+	/// Lets the user pick a gallery picture, crops it to the given screen fractions (left, right,
+	/// top, bottom) and writes it as a PNG to path; the device answers ZenSDK_ReadImageDone with
+	/// "0" on success.
+	/// </summary>
+	public virtual void ReadGalleryImage(string path, float xLeft, float xRight, float yTop, float yBottom)
+	{
+	}
+
+	/// <summary>
+	/// The device's own privacy notice with a link to url; callback runs when it is accepted.
+	/// </summary>
+	public virtual void ShowSystemGdpr(string title, string msg, string ok, string url, string quit, System.Action callback)
+	{
 	}
 
 	public virtual void RequestNotificationAuthorization(string cbParam = null)

@@ -138,6 +138,29 @@ public class ZPlatformUtilsAndroid : ZPlatformUtils
 	}
 
 
+	public override string GetDeployPlatform()
+	{
+		return "googleplay";
+	}
+
+
+	public override void ReadGalleryImage(string path, float xLeft, float xRight, float yTop, float yBottom)
+	{
+		var utilsClass = GetUtilsClass();
+		utilsClass.CallStatic("readGalleryImage", path, xLeft, xRight, yTop, yBottom);
+	}
+
+
+	/// <summary>
+	/// The native dialog has no reply, so callback is not run here.
+	/// </summary>
+	public override void ShowSystemGdpr(string title, string msg, string ok, string url, string quit, System.Action callback)
+	{
+		var utilsClass = GetUtilsClass();
+		utilsClass.CallStatic("showGdpr", title, msg, ok, url, quit);
+	}
+
+
 	public override void ClearNotifications()
 	{
 		var utilsClass = GetUtilsClass();

@@ -129,6 +129,16 @@ public class ZPlatformUtilsEditor : ZPlatformUtils
 	}
 
 
+	public override void ReadGalleryImage(string path, float xLeft, float xRight, float yTop, float yBottom)
+	{
+		Debug.LogError("ReadGalleryImage not supported");
+	}
+
+	public override void ShowSystemGdpr(string title, string msg, string ok, string url, string quit, System.Action callback)
+	{
+		Debug.Log("GDPR notice: " + title + " " + url);
+	}
+
 	public override void NativeShare(string title, string content, string url)
 	{
 		Debug.LogError("NativeShare not supported");

@@ -1,6 +1,16 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// Each value is the id of its sound in the audio table.
+/// </summary>
+public enum ButtonSound
+{
+    Button = 1,
+    Open = 2,
+    Close = 3,
+}
+
 public class ZPlaySound : MonoBehaviour
 {
     /// <summary>

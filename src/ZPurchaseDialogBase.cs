@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 public class ZPurchaseDialogBase : ZGameDialogBase
 {
-    protected ZImageLevelEntry levelEntry;
-    public void Init(ZImageLevelEntry entry)
+    protected ZImageListEntry levelEntry;
+    public void Init(ZImageListEntry entry)
     {
         levelEntry = entry;
     }

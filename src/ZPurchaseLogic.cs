@@ -4,6 +4,7 @@ using UnityEngine;
 using System.IO;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
+using ZIAP;
 
 /// <summary>
 /// Bridges the game's event bus and ZIAPManager: sets up the store from the iap_store table, starts
@@ -15,6 +16,8 @@ public class ZPurchaseLogic : ZLogicBase
     /// Table ID of the weekly subscription; restore and purchase tracking look up only this entry.
     /// </summary>
     public static readonly int PRODUCT_UNLIMITACCESS_1WEEK_ID = 1;
+    public static readonly int PRODUCT_UNLIMITACCESS_1MONTH_ID = 2;
+    public static readonly int PRODUCT_UNLIMITACCESS_1YEAR_ID = 3;
 
     private bool bLocalVerifyAndSyncUserIapData = false;
     /// <summary>
@@ -28,6 +31,7 @@ public class ZPurchaseLogic : ZLogicBase
         NONE = 0,
         COMMON = 1,
         FIRST_GUIDE = 2,
+        WELCOME = 3,
     }
 
     /// <summary>

@@ -98,6 +98,10 @@ public enum _ID
     ID_GUIDE_2_TAP_NUMS,
     ID_IMPROVE_AREA_RATIO,
     ID_IAP_WELCOME,
+    ID_WINDOW_CYCLE,
+    ID_PIC_PURCHASE_GUIDE,
+    ID_NEW_USER_TYPE,
+    ID_NEW_USER_TYPE_ANDROID,
     MAX_RECORD
     }
 
@@ -112,6 +116,10 @@ public static readonly string KEY_SHOW_RATE_CD = "show_rate_cd";
 public static readonly string KEY_GUIDE_2_TAP_NUMS = "guide_2_tap_nums";
 public static readonly string KEY_IMPROVE_AREA_RATIO = "improve_area_ratio";
 public static readonly string KEY_IAP_WELCOME = "iap_welcome";
+public static readonly string KEY_WINDOW_CYCLE = "window_cycle";
+public static readonly string KEY_PIC_PURCHASE_GUIDE = "pic_purchase_guide";
+public static readonly string KEY_NEW_USER_TYPE = "new_user_type";
+public static readonly string KEY_NEW_USER_TYPE_ANDROID = "new_user_type_android";
 
 public class Entry
     {
@@ -127,6 +135,10 @@ public class Entry
     private int _Guide2TapNums;
     private float _ImproveAreaRatio;
     private int _IapWelcome;
+    private int _WindowCycle;
+    private int _PicPurchaseGuide;
+    private int _NewUserType;
+    private int _NewUserTypeAndroid;
 
     public Entry()
         {
@@ -188,15 +200,38 @@ public class Entry
         }
 
     /// <summary>
-    /// strCol keeps the raw text of each column, indexed by _ID: 0 = id … 10 = iap_welcome. That
-    /// makes 11 slots, the same as MAX_RECORD.
+    /// Seconds each home carousel page stays before the next one.
+    /// </summary>
+    public int WindowCycle
+        {
+        get { return this._WindowCycle; }
+        }
+
+    public int PicPurchaseGuide
+        {
+        get { return this._PicPurchaseGuide; }
+        }
+
+    public int NewUserType
+        {
+        get { return this._NewUserType; }
+        }
+
+    public int NewUserTypeAndroid
+        {
+        get { return this._NewUserTypeAndroid; }
+        }
+
+    /// <summary>
+    /// strCol keeps the raw text of each column, indexed by _ID: 0 = id … 14 =
+    /// new_user_type_android. That makes 15 slots, the same as MAX_RECORD.
     /// </summary>
     public void Load(JSONObject obj)
         {
-        // The array size and the loop bound of 10 must grow together when a column is added, or
+        // The array size and the loop bound of 14 must grow together when a column is added, or
         // the last GetField goes out of range.
-        strCol = new string[11];
-        for (int i = 0; i <= 10; i++)
+        strCol = new string[15];
+        for (int i = 0; i <= 14; i++)
             {
             strCol[i] = string.Empty;
             }
@@ -226,6 +261,14 @@ public class Entry
         obj.GetField(ref strCol[9], KEY_IMPROVE_AREA_RATIO);
         obj.GetField(ref _IapWelcome, KEY_IAP_WELCOME);
         obj.GetField(ref strCol[10], KEY_IAP_WELCOME);
+        obj.GetField(ref _WindowCycle, KEY_WINDOW_CYCLE);
+        obj.GetField(ref strCol[11], KEY_WINDOW_CYCLE);
+        obj.GetField(ref _PicPurchaseGuide, KEY_PIC_PURCHASE_GUIDE);
+        obj.GetField(ref strCol[12], KEY_PIC_PURCHASE_GUIDE);
+        obj.GetField(ref _NewUserType, KEY_NEW_USER_TYPE);
+        obj.GetField(ref strCol[13], KEY_NEW_USER_TYPE);
+        obj.GetField(ref _NewUserTypeAndroid, KEY_NEW_USER_TYPE_ANDROID);
+        obj.GetField(ref strCol[14], KEY_NEW_USER_TYPE_ANDROID);
         }
     }
 }

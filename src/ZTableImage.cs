@@ -91,6 +91,9 @@ public enum _ID
     ID_ORDER,
     ID_PAID_MODE,
     ID_GROUP,
+    ID_EVENT,
+    ID_IS_NEW,
+    ID_PAID_MODE_ANDROID,
     MAX_RECORD
     }
 
@@ -100,6 +103,9 @@ public static readonly string KEY_PATHNAME = "pathname";
 public static readonly string KEY_ORDER = "order";
 public static readonly string KEY_PAID_MODE = "paid_mode";
 public static readonly string KEY_GROUP = "group";
+public static readonly string KEY_EVENT = "event";
+public static readonly string KEY_IS_NEW = "is_new";
+public static readonly string KEY_PAID_MODE_ANDROID = "paid_mode_android";
 
 public class Entry
     {
@@ -110,6 +116,9 @@ public class Entry
     private int _Order;
     private int _PaidMode;
     private int _Group;
+    private string _Event;
+    private int _IsNew;
+    private int _PaidModeAndroid;
 
     public Entry()
         {
@@ -146,14 +155,32 @@ public class Entry
         }
 
     /// <summary>
-    /// strCol mirrors each column as text, indexed by _ID: 0 = id … 5 = group, with six slots as in
-    /// MAX_RECORD.
+    /// The image_pic_source of the holiday event the picture belongs to; empty for others.
+    /// </summary>
+    public string Event
+        {
+        get { return this._Event; }
+        }
+
+    public int IsNew
+        {
+        get { return this._IsNew; }
+        }
+
+    public int PaidModeAndroid
+        {
+        get { return this._PaidModeAndroid; }
+        }
+
+    /// <summary>
+    /// strCol mirrors each column as text, indexed by _ID: 0 = id … 8 = paid_mode_android, with
+    /// nine slots as in MAX_RECORD.
     /// </summary>
     public void Load(JSONObject obj)
         {
         // Slots are preset to "" so columns GetField does not write stay non-null.
-        strCol = new string[6];
-        for (int i = 0; i <= 5; i++)
+        strCol = new string[9];
+        for (int i = 0; i <= 8; i++)
             {
             strCol[i] = string.Empty;
             }
@@ -169,6 +196,12 @@ public class Entry
         obj.GetField(ref strCol[4], KEY_PAID_MODE);
         obj.GetField(ref _Group, KEY_GROUP);
         obj.GetField(ref strCol[5], KEY_GROUP);
+        obj.GetField(ref _Event, KEY_EVENT);
+        obj.GetField(ref strCol[6], KEY_EVENT);
+        obj.GetField(ref _IsNew, KEY_IS_NEW);
+        obj.GetField(ref strCol[7], KEY_IS_NEW);
+        obj.GetField(ref _PaidModeAndroid, KEY_PAID_MODE_ANDROID);
+        obj.GetField(ref strCol[8], KEY_PAID_MODE_ANDROID);
         }
     }
 }

@@ -18,6 +18,9 @@ public class ZTableManager
   private ZTableString _tableString;
   private ZTableAudio _tableAudio;
   private ZTableAdConfig _tableAdConfig;
+  private ZTableEvent _tableEvent;
+  private ZTableGroup _tableGroup;
+  private ZTableBooster _tableBooster;
  
   /// <summary>
   /// Each key doubles as the asset name looked up in a bundle or under a Resources path, so
@@ -44,6 +47,15 @@ public class ZTableManager
     
     _tableAdConfig = new ZTableAdConfig();
     _tableDict.Add("ad_config", _tableAdConfig);
+
+    _tableEvent = new ZTableEvent();
+    _tableDict.Add("event", _tableEvent);
+
+    _tableGroup = new ZTableGroup();
+    _tableDict.Add("group", _tableGroup);
+
+    _tableBooster = new ZTableBooster();
+    _tableDict.Add("booster", _tableBooster);
   }
 
   public static ZTableManager Instance
@@ -183,5 +195,35 @@ public class ZTableManager
   public ZTableAdConfig.Entry GetAdConfigByID(int id)
   {
     return _tableAdConfig.GetEntryByID(id);
+  }
+
+  public ZTableEvent GetEvent()
+  {
+    return _tableEvent;
+  }
+
+  public ZTableEvent.Entry GetEventByID(int id)
+  {
+    return _tableEvent.GetEntryByID(id);
+  }
+
+  public ZTableGroup GetGroup()
+  {
+    return _tableGroup;
+  }
+
+  public ZTableGroup.Entry GetGroupByID(int id)
+  {
+    return _tableGroup.GetEntryByID(id);
+  }
+
+  public ZTableBooster GetBooster()
+  {
+    return _tableBooster;
+  }
+
+  public ZTableBooster.Entry GetBoosterByID(string id)
+  {
+    return _tableBooster.GetEntryByID(id);
   }
 }

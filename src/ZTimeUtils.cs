@@ -17,6 +17,11 @@ public static class ZTimeUtils
     private static long m_ServerTime;
 
 
+    public static DateTime LocalNow()
+    {
+        return DateTime.Now;
+    }
+
     public static void SyncServerTime(long time)
     {
         m_ServerTime = time;

@@ -96,6 +96,26 @@ public class ZTrackingManager : Singleton<ZTrackingManager> {
 		LogEvent("reward_video_show", 0f, new Dictionary<string, object>(){ { "result", result} });
 	}
 
+	public void LogPicUpload() {
+		//pic_upload: a gallery picture was saved as a new level
+		LogEvent("pic_upload", 0f, new Dictionary<string, object>(){ { "import_num", Singleton<ZGameRuntime>.Instance.userData.GetImportImageCount() } });
+	}
+
+	public void LogIapClick(string slot, int productId, string source) {
+		//iap_click{"slot", "productId", "source"}: a buy button was tapped
+		LogEvent("iap_click", 0f, new Dictionary<string, object>(){ { "slot", slot }, { "productId", productId }, { "source", source } });
+	}
+
+	/// <summary>
+	/// On Android the device id Unity reports, which is the ANDROID_ID; empty elsewhere.
+	/// </summary>
+	public string GetAndroidId() {
+		if (Application.platform == RuntimePlatform.Android) {
+			return SystemInfo.deviceUniqueIdentifier;
+		}
+		return string.Empty;
+	}
+
 	public void LogDialog(string dialogName) {
 		//通用的打开窗口的打点接口
 		//dialog{“name"}

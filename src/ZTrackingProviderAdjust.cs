@@ -5,6 +5,11 @@ using System.Collections.Generic;
 /// Only purchases are forwarded to Adjust; LogEvent is empty.
 /// </summary>
 public class ZTrackingProviderAdjust : IZTrackingProvider {
+	/// <summary>
+	/// The Google advertising id, once Adjust has reported it; empty until then.
+	/// </summary>
+	public static string GPS_ADID = string.Empty;
+
 	public void Init()
 	{
 		Debug.Log("Init tracking provider Adjust");
@@ -12,6 +17,7 @@ public class ZTrackingProviderAdjust : IZTrackingProvider {
 		var adjustConfig = new com.adjust.sdk.AdjustConfig(ZGameConfig.AdjustToken, environment, true);
 		adjustConfig.setLogLevel(com.adjust.sdk.AdjustLogLevel.Debug);
 		com.adjust.sdk.Adjust.start(adjustConfig);
+		com.adjust.sdk.Adjust.getGoogleAdId((adid) => { GPS_ADID = adid ?? string.Empty; });
 	}
 
 	public void LogPurchase(float dollar, string productId, string transactionId)

@@ -7,7 +7,10 @@ using System.Security.Cryptography;
 [Serializable]
 public class ZUserData
 {
-    public static readonly int DATA_VERSION = 2;
+    /// <summary>
+    /// 3 adds the booster data, 4 the festival event, 5 the import count.
+    /// </summary>
+    public static readonly int DATA_VERSION = 5;
 
     public enum ItemType
     {
@@ -30,6 +33,15 @@ public class ZUserData
     }
 
     string _userId = String.Empty;
+
+    public ZUserPaintData paintData;
+    public ZUserFestivalEventData festivalEvent;
+
+    public ZUserData()
+    {
+        paintData = new ZUserPaintData(this);
+        festivalEvent = new ZUserFestivalEventData(this);
+    }
 	
     public string GetUserId()
     {
@@ -46,6 +58,36 @@ public class ZUserData
     HashSet<int> _unlockedLevelsByVideo = new HashSet<int>();
 
     DateTime _subscriptionExpirationDate = new DateTime();
+
+    private int _importImageCount = 0;
+
+    /// <summary>
+    /// How many times each image was shown, by image id.
+    /// </summary>
+    Dictionary<int, int> _showImageIdCountDic = new Dictionary<int, int>();
+
+    public Dictionary<int, int> ShowImageIdCountDic
+    {
+        get { return _showImageIdCountDic; }
+    }
+
+    /// <summary>
+    /// Imports made so far; deleting an imported picture does not lower it.
+    /// </summary>
+    public int GetImportImageCount()
+    {
+        return _importImageCount;
+    }
+
+    /// <summary>
+    /// Takes the next import slot and returns its index, counting from 0.
+    /// </summary>
+    public int AddImportImage()
+    {
+        int index = _importImageCount++;
+        SaveToFile();
+        return index;
+    }
 
     public void SetPaintedImage(int imageId)
     {
@@ -175,6 +217,9 @@ public class ZUserData
 
                 bw.Write(_accumulatedFinishCount);
                 bw.Write(_tryPaintCount);
+                paintData.Save(bw);
+                festivalEvent.Save(bw);
+                bw.Write(_importImageCount);
             }
             return true;
         }
@@ -228,6 +273,13 @@ public class ZUserData
                 if (!GameUtils.EOF(br))
                 {
                     _tryPaintCount = br.ReadInt32();
+                }
+
+                paintData.Load(version, br);
+                festivalEvent.Load(version, br);
+                if (version >= 5 && !GameUtils.EOF(br))
+                {
+                    _importImageCount = br.ReadInt32();
                 }
             }
             if (LoadedEvent != null)

@@ -9,6 +9,16 @@ using System.Security.Cryptography;
 using System.Collections.Generic;
 using UnityEngine.Purchasing.Security;
 
+/// <summary>
+/// Saved as an int in the useriapdata file, so the numbers must not change.
+/// </summary>
+public enum VerifyState
+{
+    UnVerified = 0,
+    VerifiedSuccess = 1,
+    VerifiedFailed = 2,
+}
+
 [Serializable]
 public class ZUserIAPRecord
 {

@@ -12,7 +12,7 @@ public class ZWebSocketClient
 {
     public bool IsConnected
     {
-        get { return client != null && client.IsConnected; }
+        get { return client != null && client.ReadyState == WebSocketState.Open; }
     }
 
     public ZWebSocketClient(Action connectCallback, Action<CloseEventArgs> disconnectCallback, Action<byte[]> receiveCallback, Action<ErrorEventArgs> errorCallback)
@@ -32,8 +32,7 @@ public class ZWebSocketClient
 
         string strUrl = string.Format("ws://{0}", address);
         client = new WebSocket(strUrl);
-        // Sets the Host value sent in the handshake. It defaults to empty.
-        client.Host = host;
+        // websocket-sharp takes the handshake's Host from the address, so host is not used.
 
         // ConnectAsync returns at once. These handlers run later on websocket-sharp's own threads,
         // not Unity's main thread.
@@ -69,7 +68,7 @@ public class ZWebSocketClient
     {
         if (client != null)
         {
-            if (client.IsConnected)
+            if (client.ReadyState == WebSocketState.Open)
             {
                 client.Close();
             }
@@ -82,7 +81,7 @@ public class ZWebSocketClient
     public void DebugClose()
     {
         // Closing raises OnClose, whose handler calls Close() and then clears client after all.
-        if (client != null && client.IsConnected)
+        if (client != null && client.ReadyState == WebSocketState.Open)
         {
             client.Close();
         }

@@ -71,9 +71,9 @@ namespace GameEvents
         /// <summary>
         /// The level entry of the picture that was clicked.
         /// </summary>
-        public ZImageLevelEntry ImageLevelEntry { get; set; }
+        public ZImageListEntry ImageLevelEntry { get; set; }
 
-        public static GameItemClicked Create(ZImageLevelEntry entry)
+        public static GameItemClicked Create(ZImageListEntry entry)
         {
             GameItemClicked evt = Create();
             evt.ImageLevelEntry = entry;
@@ -540,7 +540,7 @@ namespace GameEvents
         }
 
         /// <summary>
-        /// Flies a burst effect in a straight line. GEM and GOLD have their own prefab, and any
+        /// Flies a burst effect in a straight line. GEM and COIN have their own prefab, and any
         /// other type uses the shine prefab.
         /// </summary>
         public static FlyGameObject Create(ZUserData.ItemType flyType, Transform bornPos, Action flyFinishedCallBack)
@@ -551,7 +551,7 @@ namespace GameEvents
             {
                 playFx = Resources.Load<GameObject>("Prefab/many_zuanshi");
             }
-            else if (flyType == ZUserData.ItemType.GOLD)
+            else if (flyType == ZUserData.ItemType.COIN)
             {
                 playFx = Resources.Load<GameObject>("Prefab/many_jinbi");
             }

@@ -1,9 +1,7 @@
 using UnityEngine;
-using ZGameEditor.UI;
 using UnityEngine.UI;
 using System;
 using DG.Tweening;
-using ZGameEditor.FX;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;

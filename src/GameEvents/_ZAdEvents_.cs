@@ -8,6 +8,7 @@ namespace GameEvents
     {
         public bool ForceShow { get; set;}
         public object data = null;
+        public ZAdLogic.ShowVideoReason reason;
 
         public ZAdShowRewardVideoEvent()
         {
@@ -16,8 +17,14 @@ namespace GameEvents
 
         public static ZAdShowRewardVideoEvent Create(bool bForceShow, object data)
         {
+            return Create(bForceShow, ZAdLogic.ShowVideoReason.UNLOCK_IMAGE, data);
+        }
+
+        public static ZAdShowRewardVideoEvent Create(bool bForceShow, ZAdLogic.ShowVideoReason reason, object data)
+        {
             ZAdShowRewardVideoEvent evt = Create();
             evt.ForceShow = bForceShow;
+            evt.reason = reason;
             evt.data = data;
             return evt;
         }

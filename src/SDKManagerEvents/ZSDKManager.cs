@@ -2,6 +2,21 @@ using UnityEngine;
 
 namespace SDKManagerEvents
 {
+    /// <summary>
+    /// Which device reply an SDKManagerCB carries. The ElsaDex_ names are the same replies under
+    /// an older name.
+    /// </summary>
+    public enum CBType
+    {
+        ZenSDK_RequestIosNotificationAuthorization,
+        ZenSDK_GetNotificationSettings,
+        ZenSDK_NativeShareDone,
+        ZenSDK_MakeVideoDone,
+        ZenSDK_ReadImageDone,
+        ElsaDex_NativeShareDone = ZenSDK_NativeShareDone,
+        ElsaDex_MakeVideoDone = ZenSDK_MakeVideoDone,
+    }
+
     public class SDKManagerCB : ZGameEventBase<SDKManagerCB>
     {
         public CBType cbType;
@@ -61,5 +76,14 @@ public class ZSDKManager : Singleton<ZSDKManager>
     {
         Debug.Log("[MakeVideoDone] get cb " + param);
         m_Ec.Send((ZGameEvent)SDKManagerEvents.SDKManagerCB.Create(SDKManagerEvents.CBType.ZenSDK_MakeVideoDone, param));
+    }
+
+    /// <summary>
+    /// "0" when the gallery picture was written to the path given to ReadGalleryImage.
+    /// </summary>
+    public void ZenSDK_ReadImageDone(string param)
+    {
+        Debug.Log("[ReadImageDone] get cb " + param);
+        m_Ec.Send((ZGameEvent)SDKManagerEvents.SDKManagerCB.Create(SDKManagerEvents.CBType.ZenSDK_ReadImageDone, param));
     }
 }

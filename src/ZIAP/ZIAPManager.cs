@@ -369,7 +369,7 @@ namespace ZIAP
         }
 
         /// <summary>
-        /// The callback confirms the purchase with the store on SUCCESS or INVALID. On UNKNOWN it
+        /// The callback confirms the purchase with the store on VALID or INVALID. On UNKNOWN it
         /// leaves the purchase pending so it can be verified again later.
         /// </summary>
         void VerifyProduct(string transactionId, string productId, string unityReceipt)
@@ -385,7 +385,7 @@ namespace ZIAP
                     ConsumeProduct(productId);
                     FinishOnePurchase(transactionId, productId, ZIAPError.INVAILD_RECEIPT, string.Empty);
                 }
-                else if (result == ZIAPServerVerifyResult.SUCCESS)
+                else if (result == ZIAPServerVerifyResult.VALID)
                 {
                     Debug.LogFormat("[IAP] verify: {0} is success!", productId);
                     ConsumeProduct(productId);

@@ -1,4 +1,3 @@
-using ZGameEditor.UI;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using System.Text.RegularExpressions;

@@ -5,6 +5,13 @@ using UnityEngine.UI;
 
 namespace ZSocial
 {
+	public enum ActionResult
+	{
+		Success,
+		Cancel,
+		Fail,
+	}
+
 	/// <summary>
 	/// Profile fields start as empty strings and every setter ignores null, so no field is ever
 	/// null.

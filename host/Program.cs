@@ -1,0 +1,191 @@
+// The host: does Unity's part for the game. It builds the Main scene's objects in code, runs frames
+// with the engine stand-in's fixed step, and reads one command a line from standard input
+// (shared/DESIGN.md, "The host"). Nothing here is a feature of the game.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Program
+{
+    static Canvas _canvas;
+
+    public static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        BuildMainScene();
+        EngineLoop.RunSeconds(3f);
+        string line;
+        while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0) continue;
+            Console.WriteLine("> " + line);
+            try
+            {
+                if (!Run(line)) break;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + e.Message);
+            }
+            EngineLoop.RunSeconds(1f);
+        }
+        if (!EngineLoop.QuitRequested) Application.Quit();
+        Console.WriteLine("host: quit");
+        return 0;
+    }
+
+    /// <summary>The Main scene: the objects the game expects to find, with their fields set before they wake.</summary>
+    static void BuildMainScene()
+    {
+        GameObject cameraGo = Inactive("Main Camera");
+        cameraGo.tag = "MainCamera";
+        Camera mainCamera = cameraGo.AddComponent<Camera>();
+        mainCamera.orthographic = true;
+        mainCamera.orthographicSize = 10f;
+        cameraGo.transform.position = new Vector3(0, 0, -10);
+
+        GameObject canvasGo = Inactive("Canvas");
+        _canvas = canvasGo.AddComponent<Canvas>();
+        canvasGo.AddComponent<EventSystem>();
+        GameObject uiGo = Inactive("UIManager");
+        uiGo.transform.SetParent(canvasGo.transform, false);
+        Stretch(uiGo);
+        uiGo.AddComponent<ZUIManager>();
+
+        GameObject runtimeGo = Inactive("ZGameRuntime");
+        runtimeGo.AddComponent<ZGameRuntime>().canvas = _canvas;
+
+        GameObject sceneGo = Inactive("ZGameScene");
+        sceneGo.AddComponent<MeshFilter>();
+        sceneGo.AddComponent<MeshRenderer>();
+        sceneGo.AddComponent<ZGridMesh>();
+        ZGameScene gameScene = sceneGo.AddComponent<ZGameScene>();
+        GameObject glassGo = Inactive("Glass");
+        glassGo.transform.SetParent(sceneGo.transform, false);
+        glassGo.AddComponent<Camera>().orthographic = true;
+        ZMagnifyingGlass glass = glassGo.AddComponent<ZMagnifyingGlass>();
+        glass.theGameScene = gameScene;
+        glass.glassShader = Shader.Find("Glass");
+        gameScene.glass = glass;
+        glassGo.SetActive(true);
+
+        GameObject shotGo = Inactive("ZScreenshotCamera");
+        Camera shotCamera = shotGo.AddComponent<Camera>();
+        shotCamera.orthographic = true;
+        shotCamera.targetTexture = new RenderTexture(512, 512, 24);
+        GameObject mark = new GameObject("Mark");
+        mark.transform.SetParent(shotGo.transform, false);
+        shotGo.AddComponent<ZScreenshotCamera>()._mark = mark;
+
+        GameObject sdkGo = Inactive("ZSDKManager");
+        sdkGo.AddComponent<ZSDKManager>();
+
+        foreach (GameObject go in new[] { cameraGo, canvasGo, uiGo, runtimeGo, sceneGo, shotGo, sdkGo }) go.SetActive(true);
+    }
+
+    static GameObject Inactive(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    static void Stretch(GameObject go)
+    {
+        RectTransform rt = (RectTransform)go.transform;
+        rt.anchorMin = Vector2.zero;
+        rt.anchorMax = Vector2.one;
+        rt.sizeDelta = Vector2.zero;
+    }
+
+    static GameObject Find(string path)
+    {
+        Transform t = _canvas.transform.Find(path);
+        if (t == null || !t.gameObject.activeInHierarchy) throw new Exception("no active object at " + path);
+        return t.gameObject;
+    }
+
+    static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    static bool Run(string line)
+    {
+        string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (a[0])
+        {
+            case "screen": PrintScreen(); break;
+            case "click": Say(PointerInput.Click(Find(a[1]))); break;
+            case "tap": Say(PointerInput.Tap(Find(a[1]), new Vector2(F(a[2]), F(a[3])))); break;
+            case "drag": Say(PointerInput.Drag(Find(a[1]), new Vector2(F(a[2]), F(a[3])), new Vector2(F(a[4]), F(a[5])), 10)); break;
+            case "hold": Say(PointerInput.Hold(Find(a[1]), new Vector2(F(a[2]), F(a[3])), F(a[4]))); break;
+            case "pinch": Pinch(new Vector2(F(a[1]), F(a[2])), F(a[3])); break;
+            case "key":
+                if (a[1] != "escape") throw new Exception("only 'key escape'");
+                Input.FeedKeyDown(KeyCode.Escape);
+                EngineLoop.Frame();
+                break;
+            case "wait": EngineLoop.RunSeconds(F(a[1])); break;
+            case "pause": EngineLoop.Broadcast("OnApplicationPause", true); break;
+            case "resume": EngineLoop.Broadcast("OnApplicationPause", false); break;
+            case "quit": Application.Quit(); return false;
+            default: throw new Exception("unknown command " + a[0]);
+        }
+        return true;
+    }
+
+    static void Say(bool delivered)
+    {
+        if (!delivered) Console.WriteLine("! nothing took the pointer");
+    }
+
+    /// <summary>Two fingers moving apart (scale above 1) or together around a point, over 20 frames.</summary>
+    static void Pinch(Vector2 center, float scale)
+    {
+        const int steps = 20;
+        const float start = 100f;
+        for (int i = 0; i <= steps; i++)
+        {
+            float half = start * (1 + (scale - 1) * i / steps);
+            float prev = start * (1 + (scale - 1) * Math.Max(0, i - 1) / steps);
+            TouchPhase phase = i == 0 ? TouchPhase.Began : i == steps ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.FeedTouches(
+                new Touch { fingerId = 0, position = center - new Vector2(half, 0), deltaPosition = new Vector2(prev - half, 0), phase = phase },
+                new Touch { fingerId = 1, position = center + new Vector2(half, 0), deltaPosition = new Vector2(half - prev, 0), phase = phase });
+            EngineLoop.Frame();
+        }
+        Input.FeedTouches();
+    }
+
+    static void PrintScreen()
+    {
+        ZUIManager ui = Singleton<ZUIManager>.Instance;
+        var stack = ui.contentTrans.Cast<Transform>().Select(t => t.GetComponent<ZGameDialogBase>())
+            .Where(d => d != null && ui.IsDialogShow(d)).Select(d => d.dialogName);
+        Console.WriteLine("dialogs: " + string.Join(" > ", stack));
+        foreach (Transform child in _canvas.transform) Print(child, child.name);
+        Console.WriteLine("end of screen");
+    }
+
+    static void Print(Transform t, string path)
+    {
+        if (!t.gameObject.activeSelf) return;
+        StringBuilder sb = new StringBuilder(path);
+        Text text = t.GetComponent<Text>();
+        if (text != null && text.enabled) sb.Append(" text=\"").Append(text.text).Append('"');
+        Slider slider = t.GetComponent<Slider>();
+        if (slider != null) sb.Append(" value=").Append(slider.value.ToString("0.###", CultureInfo.InvariantCulture));
+        RawImage raw = t.GetComponent<RawImage>();
+        if (raw != null && raw.texture != null) sb.Append(" texture=").Append(raw.texture.width).Append('x').Append(raw.texture.height);
+        Image image = t.GetComponent<Image>();
+        if (image != null && image.sprite != null) sb.Append(" sprite=").Append(image.sprite.name);
+        Button button = t.GetComponent<Button>();
+        if (button != null) sb.Append(button.interactable ? " [button]" : " [button off]");
+        Console.WriteLine(sb.ToString());
+        foreach (Transform c in t) Print(c, path + "/" + c.name);
+    }
+}
