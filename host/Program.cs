@@ -5,6 +5,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using StandIn.Servers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,6 +18,7 @@ public static class Program
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        StartServers();
         BuildMainScene();
         EngineLoop.RunSeconds(3f);
         string line;
@@ -38,6 +40,12 @@ public static class Program
         if (!EngineLoop.QuitRequested) Application.Quit();
         Console.WriteLine("host: quit");
         return 0;
+    }
+
+    /// <summary>The stand-in servers on 127.0.0.1; the game's address settings point at them.</summary>
+    static void StartServers()
+    {
+        Environment.SetEnvironmentVariable("ZGAME_LOGIN_URL", LoginServer.Start().Url + "login");
     }
 
     /// <summary>The Main scene: the objects the game expects to find, with their fields set before they wake.</summary>

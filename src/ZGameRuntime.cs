@@ -113,7 +113,7 @@ public class ZGameRuntime : ZGameRuntimeBase<ZGameRuntime>
 			Singleton<ZGameSettings>.Instance.Init();
 			_userData = new ZUserData();
 			if(!_userData.LoadFromFile()) {
-				Debug.LogError("Failed to load user iap data from file when initializing");
+				Debug.LogError("Failed to load user data from file when initializing");
 			}
 
 

@@ -3,6 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The event bus as every component reaches it: ZComponentBase.GetEventComp → ZGameEventComponent → ZEventManager.
+[Collection("engine")]
 public class EventBusTests
 {
     class Owner : ZComponentBase { }
@@ -18,18 +19,18 @@ public class EventBusTests
         sender.GetEventComp().Send(GameEvents.GameStart.Create());
         Assert.Equal(new[] { "start" }, got);
 
-        bool sound = true;
-        sender.GetEventComp().DefineProperty<ZSettingEvents.SoundEnabled>(() => ZSettingEvents.SoundEnabled.Create(sound));
-        listener.GetEventComp().Listen<ZSettingEvents.SoundEnabled>(e => got.Add("sound " + e.enabled));
-        Assert.Equal("sound True", got[^1]);
-        sound = false;
-        sender.GetEventComp().NotifyProperty<ZSettingEvents.SoundEnabled>();
-        Assert.Equal("sound False", got[^1]);
+        bool shown = true;
+        sender.GetEventComp().DefineProperty<GameEvents.BannerState>(() => GameEvents.BannerState.Create(shown));
+        listener.GetEventComp().Listen<GameEvents.BannerState>(e => got.Add("banner " + e.show));
+        Assert.Equal("banner True", got[^1]);
+        shown = false;
+        sender.GetEventComp().NotifyProperty<GameEvents.BannerState>();
+        Assert.Equal("banner False", got[^1]);
 
         Object.DestroyImmediate(listener.gameObject);
         int before = got.Count;
         sender.GetEventComp().Send(GameEvents.GameStart.Create());
-        sender.GetEventComp().NotifyProperty<ZSettingEvents.SoundEnabled>();
+        sender.GetEventComp().NotifyProperty<GameEvents.BannerState>();
         Assert.Equal(before, got.Count);
     }
 }
