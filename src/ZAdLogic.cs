@@ -19,6 +19,7 @@ public class ZAdLogic : ZLogicBase
 	private bool m_bLoginInterFired;
 
 	object m_VideoBindData;
+	ShowVideoReason m_VideoReason;
 
 	public ZAdLogic()
 	{
@@ -247,6 +248,7 @@ public class ZAdLogic : ZLogicBase
 		ec.Listen<GameEvents.ZAdShowRewardVideoEvent>((evt) =>
 			{
 				m_VideoBindData = evt.data;
+				m_VideoReason = evt.reason;
 
 				SHOW_AD_RESULT result = ShowRewardVideo(evt.ForceShow);
                 if(result != SHOW_AD_RESULT.SAR_OK)
@@ -339,7 +341,7 @@ public class ZAdLogic : ZLogicBase
 			m_RewardAdRewarded = (sender, e) =>
 			{
 				this.m_lastAdFinishTime = DateTime.Now;
-				GetEventComp().Send(GameEvents.ZRewardAdFinishWithReward.Create(m_VideoBindData));
+				GetEventComp().Send(GameEvents.ZRewardAdFinishWithReward.Create(m_VideoBindData, m_VideoReason));
 				m_VideoBindData = null;
 			};
 

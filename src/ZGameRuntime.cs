@@ -51,6 +51,12 @@ public class ZGameRuntime : ZGameRuntimeBase<ZGameRuntime>
 
 		logicUsed.Add(typeof(ZNotificationLogic));
 
+		logicUsed.Add(typeof(ZPaintLogic));
+		logicUsed.Add(typeof(ZImportImageLogic));
+		logicUsed.Add(typeof(ZEventLogic));
+		logicUsed.Add(typeof(ZHolidayLogic));
+		logicUsed.Add(typeof(ZAudioLogic));
+
 		// HashSet enumeration order is not guaranteed, so no logic may rely on another one being
 		// added first.
 		foreach(Type logic in logicUsed) {
@@ -116,6 +122,11 @@ public class ZGameRuntime : ZGameRuntimeBase<ZGameRuntime>
 				Debug.LogError("Failed to load user data from file when initializing");
 			}
 
+
+			userSubscriptionData = new ZUserSubscriptionData();
+			if(!userSubscriptionData.Load()) {
+				Debug.LogError("Failed to load user subscription data from file when initializing");
+			}
 
 			_userIapData = new ZUserIAPData();
 			if(!_userIapData.Load()) {

@@ -36,10 +36,12 @@ namespace GameEvents
     public class ZRewardAdFinishWithReward : ZGameEventBase<ZRewardAdFinishWithReward>
     {
         public object data = null;
-        public static ZRewardAdFinishWithReward Create(object data)
+        public ZAdLogic.ShowVideoReason reason;
+        public static ZRewardAdFinishWithReward Create(object data, ZAdLogic.ShowVideoReason reason)
         {
             ZRewardAdFinishWithReward evt = Create();
             evt.data = data;
+            evt.reason = reason;
             return evt;
         }
     }
