@@ -5,7 +5,6 @@
 // make it pay, through StandIn.TestPaying; receipt validation (Security.cs) still refuses.
 using System;
 using System.Collections.Generic;
-using System.Runtime.ExceptionServices;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using UnityEngine.Purchasing.Extension;
@@ -25,7 +24,6 @@ namespace UnityEngine.Purchasing
         public static bool TestPaying;
 
         private static readonly List<string> s_confirmed = new List<string>();
-        private static readonly List<Action> s_pending = new List<Action>();
 
         /// <summary>
         /// Transaction ids the store has closed, in order: by ConfirmPendingPurchase, or by
@@ -41,48 +39,10 @@ namespace UnityEngine.Purchasing
             lock (s_confirmed) s_confirmed.Add(transactionId);
         }
 
-        /// <summary>
-        /// Queues a store callback; it runs at the next RunPending (the next frame).
-        /// </summary>
+        /// <summary>Queues an SDK callback for the next frame.</summary>
         internal static void Post(Action callback)
         {
-            lock (s_pending) s_pending.Add(callback);
-        }
-
-        /// <summary>
-        /// Runs the callbacks queued before this call. Callbacks they queue wait for the next call.
-        /// The engine calls this once a frame.
-        /// </summary>
-        internal static void RunPending()
-        {
-            Action[] run;
-            lock (s_pending)
-            {
-                run = s_pending.ToArray();
-                s_pending.Clear();
-            }
-            // A callback that throws does not stop the others; the first failure is rethrown after
-            // they all ran, so the engine reports it.
-            List<Exception> failures = null;
-            foreach (Action callback in run)
-            {
-                try
-                {
-                    callback();
-                }
-                catch (Exception e)
-                {
-                    if (failures == null)
-                    {
-                        failures = new List<Exception>();
-                    }
-                    failures.Add(e);
-                }
-            }
-            if (failures != null)
-            {
-                ExceptionDispatchInfo.Capture(failures[0]).Throw();
-            }
+            UnityEngine.EngineLoop.Post(callback);
         }
     }
 

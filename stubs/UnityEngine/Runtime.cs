@@ -42,12 +42,6 @@ namespace UnityEngine
             Action[] pending;
             lock (_pending) { pending = _pending.ToArray(); _pending.Clear(); }
             foreach (Action a in pending) Guard(a);
-            Guard(UnityEngine.Purchasing.StandIn.RunPending);
-            Guard(UnityEngine.Advertisements.StandIn.RunPending);
-            Guard(GoogleMobileAds.StandIn.RunPending);
-            Guard(AudienceNetwork.StandIn.RunPending);
-            Guard(Facebook.Unity.StandIn.RunPending);
-            Guard(global::Vungle.RunPending);
 
             MonoBehaviour[] all = _behaviours.ToArray();
             foreach (MonoBehaviour mb in all)

@@ -4,7 +4,6 @@
 // playAd plays it to the end (started, then finished with a completed view).
 using System;
 using System.Collections.Generic;
-using System.Runtime.ExceptionServices;
 
 public class AdFinishedEventArgs : EventArgs
 {
@@ -18,7 +17,6 @@ public class Vungle
     // Every stand-in video runs this long and is watched to the end.
     private const double VideoSeconds = 15.0;
 
-    private static readonly List<Action> s_pending = new List<Action>();
     private static readonly HashSet<string> s_placements = new HashSet<string>();
     private static readonly HashSet<string> s_playable = new HashSet<string>();
     private static string s_appId;
@@ -111,44 +109,9 @@ public class Vungle
     {
     }
 
+    /// <summary>Queues an SDK callback for the next frame.</summary>
     private static void Post(Action callback)
     {
-        lock (s_pending) s_pending.Add(callback);
-    }
-
-    /// <summary>
-    /// Runs the SDK callbacks queued before this call; callbacks they queue wait for the next
-    /// call. The engine calls this once a frame.
-    /// </summary>
-    internal static void RunPending()
-    {
-        Action[] run;
-        lock (s_pending)
-        {
-            run = s_pending.ToArray();
-            s_pending.Clear();
-        }
-        // A callback that throws does not stop the others; the first failure is rethrown after
-        // they all ran, so the engine reports it.
-        List<Exception> failures = null;
-        foreach (Action callback in run)
-        {
-            try
-            {
-                callback();
-            }
-            catch (Exception e)
-            {
-                if (failures == null)
-                {
-                    failures = new List<Exception>();
-                }
-                failures.Add(e);
-            }
-        }
-        if (failures != null)
-        {
-            ExceptionDispatchInfo.Capture(failures[0]).Throw();
-        }
+        UnityEngine.EngineLoop.Post(callback);
     }
 }
