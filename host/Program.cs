@@ -42,10 +42,14 @@ public static class Program
         return 0;
     }
 
-    /// <summary>The stand-in servers on 127.0.0.1; the game's address settings point at them.</summary>
+    /// <summary>The stand-in servers on 127.0.0.1 (the game's address settings point at them) and the device stand-in.</summary>
     static void StartServers()
     {
         Environment.SetEnvironmentVariable("ZGAME_LOGIN_URL", LoginServer.Start().Url + "login");
+        Environment.SetEnvironmentVariable("ZGAME_IAP_VERIFY_URL", IapVerifyServer.Start().Url + "iap");
+        Environment.SetEnvironmentVariable("ZGAME_LOGGLY_URL", LogglyServer.Start().Url + "inputs/local");
+        StandIn.Device.AndroidDevice.Register();
+        Environment.SetEnvironmentVariable("ZGAME_AD_CONFIG_URL", AdConfigServer.Start().Url + "adconfig");
     }
 
     /// <summary>The Main scene: the objects the game expects to find, with their fields set before they wake.</summary>
@@ -60,6 +64,7 @@ public static class Program
 
         GameObject canvasGo = Inactive("Canvas");
         _canvas = canvasGo.AddComponent<Canvas>();
+        ((RectTransform)canvasGo.transform).sizeDelta = new Vector2(Screen.width, Screen.height); // as Unity drives a root canvas
         canvasGo.AddComponent<EventSystem>();
         GameObject uiGo = Inactive("UIManager");
         uiGo.transform.SetParent(canvasGo.transform, false);
@@ -112,11 +117,25 @@ public static class Program
         rt.sizeDelta = Vector2.zero;
     }
 
+    /// <summary>Paths as `screen` prints them: "Name#n" is the n-th active child of that name.</summary>
     static GameObject Find(string path)
     {
-        Transform t = _canvas.transform.Find(path);
+        Transform t = _canvas.transform;
+        foreach (string part in path.Split('/'))
+        {
+            int hash = part.LastIndexOf('#'), n = 0;
+            string name = hash > 0 && int.TryParse(part.Substring(hash + 1), out n) ? part.Substring(0, hash) : part;
+            t = t == null ? null : t.Cast<Transform>().Where(c => c.name == name && c.gameObject.activeSelf).Skip(Math.Max(n, 1) - 1).FirstOrDefault();
+        }
         if (t == null || !t.gameObject.activeInHierarchy) throw new Exception("no active object at " + path);
         return t.gameObject;
+    }
+
+    /// <summary>A child's name in paths: its name, with "#n" for the n-th active sibling of that name (n from 2).</summary>
+    static string Named(Transform c)
+    {
+        int n = c.parent.Cast<Transform>().TakeWhile(s => s != c).Count(s => s.name == c.name && s.gameObject.activeSelf);
+        return n == 0 ? c.name : c.name + "#" + (n + 1);
     }
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -129,7 +148,7 @@ public static class Program
             case "screen": PrintScreen(); break;
             case "click": Say(PointerInput.Click(Find(a[1]))); break;
             case "tap": Say(PointerInput.Tap(Find(a[1]), new Vector2(F(a[2]), F(a[3])))); break;
-            case "drag": Say(PointerInput.Drag(Find(a[1]), new Vector2(F(a[2]), F(a[3])), new Vector2(F(a[4]), F(a[5])), 10)); break;
+            case "drag": Say(PointerInput.Drag(Find(a[1]), new Vector2(F(a[2]), F(a[3])), new Vector2(F(a[4]), F(a[5])), 10, a.Length > 6 ? F(a[6]) : 0)); break;
             case "hold": Say(PointerInput.Hold(Find(a[1]), new Vector2(F(a[2]), F(a[3])), F(a[4]))); break;
             case "pinch": Pinch(new Vector2(F(a[1]), F(a[2])), F(a[3])); break;
             case "key":
@@ -176,7 +195,39 @@ public static class Program
             .Where(d => d != null && ui.IsDialogShow(d)).Select(d => d.dialogName);
         Console.WriteLine("dialogs: " + string.Join(" > ", stack));
         foreach (Transform child in _canvas.transform) Print(child, child.name);
+        var sounds = EngineLoop.RootObjects.SelectMany(r => r.GetComponentsInChildren<AudioSource>()).Where(s => s.clip != null)
+            .Select(s => s.clip.name + (s.isPlaying ? " playing" : "") + (s.loop ? " loop" : "") + (s.mute ? " muted" : ""));
+        Console.WriteLine("sounds: " + string.Join(", ", sounds));
+        PrintMesh();
         Console.WriteLine("end of screen");
+    }
+
+    /// <summary>The painting's grid mesh while it shows: where its cells sit on screen, then one letter a cell
+    /// (top row first) naming the cell's vertex colour in the legend.</summary>
+    static void PrintMesh()
+    {
+        ZGameScene scene = UnityEngine.Object.FindObjectOfType<ZGameScene>();
+        Mesh mesh = scene == null || !scene.gameObject.activeInHierarchy ? null : scene.GetComponent<MeshFilter>().mesh;
+        if (mesh == null) return;
+        int w = (int)scene.GetMapSize().x, h = (int)scene.GetMapSize().y;
+        Vector3 origin = Camera.main.WorldToScreenPoint(scene.transform.position);
+        float cell = Camera.main.WorldToScreenPoint(scene.transform.TransformPoint(Vector3.right)).x - origin.x;
+        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "mesh: {0}x{1} cells of {2:0.#} px from {3:0.#},{4:0.#}", w, h, cell, origin.x, origin.y));
+        Color32[] colors = mesh.colors32;
+        var legend = new System.Collections.Generic.List<string>();
+        for (int y = h - 1; y >= 0; y--)
+        {
+            StringBuilder row = new StringBuilder("mesh ");
+            for (int x = 0; x < w; x++)
+            {
+                Color32 c = colors[(y * w + x) * 4];
+                string hex = c.r.ToString("x2") + c.g.ToString("x2") + c.b.ToString("x2") + c.a.ToString("x2");
+                if (!legend.Contains(hex)) legend.Add(hex);
+                row.Append((char)('a' + legend.IndexOf(hex)));
+            }
+            Console.WriteLine(row.ToString());
+        }
+        Console.WriteLine("mesh colours: " + string.Join(" ", legend.Select((hex, i) => (char)('a' + i) + "=" + hex)));
     }
 
     static void Print(Transform t, string path)
@@ -193,7 +244,8 @@ public static class Program
         if (image != null && image.sprite != null) sb.Append(" sprite=").Append(image.sprite.name);
         Button button = t.GetComponent<Button>();
         if (button != null) sb.Append(button.interactable ? " [button]" : " [button off]");
+        if (image != null && !image.enabled) sb.Append(" [image off]");
         Console.WriteLine(sb.ToString());
-        foreach (Transform c in t) Print(c, path + "/" + c.name);
+        foreach (Transform c in t) Print(c, path + "/" + Named(c));
     }
 }

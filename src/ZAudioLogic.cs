@@ -57,6 +57,10 @@ public class ZAudioLogic : ZLogicBase
 
 	private void Init()
 	{
+        foreach (var entry in ZTableManager.Instance.GetAudio().entries)
+        {
+            audioNameToId[entry.Name] = entry.Id;
+        }
         AudioManager<GameAudioManager, ZTableAudio.Entry>.Instance.PreloadAudio(WhereAudioPlay.Lobby);
 
         // Keeps preloaded audio in step with the language; this handler is added on every

@@ -191,15 +191,14 @@ public class ZBannerAdManager : Singleton<ZBannerAdManager> {
             return;
         }
 
-        // Hidden before the search; if the search returns this same item the method returns
-        // without showing it again.
-        if(m_currentAd != null) {
-            m_currentAd.Hide();
-        }
+        // If the search returns the current item, it keeps showing.
         var availableBanner = FindBestBannerAdItem();
         if (m_currentAd == availableBanner) {
             Debug.Log("ZBannerAdManager:HandleAdLoaded, Find another best ad item");
             return; // just keep silence
+        }
+        if(m_currentAd != null) {
+            m_currentAd.Hide();
         }
 
         // availableBanner cannot be null here, since the item that just loaded is assumed cached

@@ -17,6 +17,7 @@ public class ZGameLogic : ZLogicBase
 		ec.Listen<GameEvents.GameStart>((evt) =>
 			{
 				Singleton<ZUIManager>.Instance.PushDialog("Main_Home_New_Dialog");
+				GetEventComp().Send(GameEvents.GameToHome.Create());
 				GetEventComp().Send(GameEvents.IAP_TryShowPurchaseWelcome.Create(false));
 			});
 		ec.Listen<GameEvents.GameItemClicked>((evt) =>

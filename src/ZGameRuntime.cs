@@ -86,10 +86,7 @@ public class ZGameRuntime : ZGameRuntimeBase<ZGameRuntime>
 			Singleton<ZSocialManagerFB>.Instance.Init();
 			Singleton<ZTrackingManager>.Instance.RegisterProvider<ZTrackingProviderDebug>();
 		} else {
-			ZTrackingProviderFB fbTracking = null;
-			// The callback reads fbTracking, which is assigned only after Init returns; if the
-			// callback fires synchronously it sees null and logs a failure even when init
-			// succeeded.
+			ZTrackingProviderFB fbTracking = Singleton<ZTrackingManager>.Instance.RegisterProvider<ZTrackingProviderFB>();
 			Singleton<ZSocialManagerFB>.Instance.Init((success)=>{
 				if(success && fbTracking != null) {
 					fbTracking.OnFacebookInited();
@@ -97,7 +94,6 @@ public class ZGameRuntime : ZGameRuntimeBase<ZGameRuntime>
 					Debug.LogError("Facebook init failed");
 				}
 			});
-			fbTracking = Singleton<ZTrackingManager>.Instance.RegisterProvider<ZTrackingProviderFB>();
 			Singleton<ZTrackingManager>.Instance.RegisterProvider<ZTrackingProviderAdjust>();
 			Singleton<ZTrackingManager>.Instance.RegisterProvider<ZTrackingProviderLoggly>();
 		}

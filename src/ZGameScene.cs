@@ -135,7 +135,7 @@ public class ZGameScene : Singleton<ZGameScene> {
         {
             return;
         }
-        _gridMesh.Redraw(_level, alpha, false);
+        _gridMesh.Redraw(_level, alpha, updateGlass);
     }
 
     /// <summary>
@@ -158,11 +158,11 @@ public class ZGameScene : Singleton<ZGameScene> {
     /// </summary>
     public bool IsFinishedCurrentClickBrush(PixelIndex index)
     {
-        short brush = _level.GetBrush(index.x, index.y);
         if (!index.Valid(_level))
         {
             return false;
         }
+        short brush = _level.GetBrush(index.x, index.y);
         return ZPixelLevelManager.Instance.GetUserPaintColor(_level, index.x, index.y) == brush && brush != 0;
     }
 

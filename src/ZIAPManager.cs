@@ -47,7 +47,7 @@ public class ZIAPManager : Singleton<ZIAPManager>, IStoreListener
         foreach (var t in storeCtrl.products.all)
         {
             Debug.Log("Definition:" + t.definition.storeSpecificId + " localized price:" + t.metadata.localizedPriceString);
-            m_localizedPriceMap[t.definition.storeSpecificId] = t.metadata.localizedPriceString;
+            if (!string.IsNullOrEmpty(t.metadata.localizedPriceString)) m_localizedPriceMap[t.definition.storeSpecificId] = t.metadata.localizedPriceString;
             if (t.hasReceipt)
             {
                 Debug.Log("IAP (" + t.definition.storeSpecificId + "): " + t.receipt);
@@ -293,7 +293,7 @@ public class ZIAPManager : Singleton<ZIAPManager>, IStoreListener
         Debug.Log("IAP Consume product " + productId + " of " + unityId);
         if (_storeController != null)
         {
-            var product = _storeController.products.WithID(unityId);
+            var product = _storeController.products.WithStoreSpecificID(productId);
             if (product == null)
             {
                 Debug.Log("IAP After verify: " + unityId + " not found in products");

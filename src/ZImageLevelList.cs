@@ -89,6 +89,8 @@ public class ZImageLevelList
 			return 0;
 		}
 		similarList.Shuffle ();
+		// Earlier swaps move entries, so each similar entry is looked up where it is now.
+		List<ZImageLevelEntry> similarEntries = similarList.ConvertAll (i => mImageLevelEntries [i]);
 		int shuffledCount = Mathf.Min (count, similarList.Count);
 		int swapedCnt = 0;
 		for (int i = 0; i < shuffledCount; i++) {
@@ -97,9 +99,10 @@ public class ZImageLevelList
 			if (swapTargetIndex >= mImageLevelEntries.Count) {
 				break;
 			}
+			int similarIndex = mImageLevelEntries.IndexOf (similarEntries [i]);
 			ZImageLevelEntry tmp = mImageLevelEntries [swapTargetIndex];
-			mImageLevelEntries [swapTargetIndex] = mImageLevelEntries [similarList [i]];
-			mImageLevelEntries [similarList [i]] = tmp;
+			mImageLevelEntries [swapTargetIndex] = mImageLevelEntries [similarIndex];
+			mImageLevelEntries [similarIndex] = tmp;
 			swapedCnt ++;
 		}
 		return swapedCnt;

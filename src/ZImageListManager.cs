@@ -61,6 +61,9 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 		mImageList [ALL_IMAGE_INDEX].IsCompletedImageList = false;
 		mImageList [PAINTED_IMAGE_INDEX] = new ZImageLevelList (paintedImageEntries);
 		mImageList [PAINTED_IMAGE_INDEX].IsCompletedImageList = true;
+		// The main page starts with the tag saved by its menu; the filtered lists are rebuilt.
+		mPageMenuState [ALL_IMAGE_INDEX] = PlayerPrefs.GetInt (ZMainListViewPageMain.MAIN_MENU_STATE_PREFS_KEY, 0);
+		mShownList = new ZImageLevelList[2];
 		return true;
 	}
 

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -85,6 +86,8 @@ public class ZMainPaintViewDialog : ZGameDialogBase
 
     private float LastLocalScale;
 
+    private ZPaintController mPaintController = new ZPaintController();
+
     private void SetEraserTip(bool finish, PixelIndex index)
     {
         if (!finish)
@@ -166,6 +169,7 @@ public class ZMainPaintViewDialog : ZGameDialogBase
                 {
                     mPixelLevel.CurrentBrush = evt.PalleteColorIdx;
                     Singleton<ZGameScene>.Instance.Redraw(AlphaFromScale(), true);
+                    GetEventComp().Send(GameEvents.PaintOperationChanged.Paletee(evt.PalleteColorIdx));
                     if (mPixelLevel.CurrentBrush == 0)
                     {
                         eraseBtn.localScale = Vector3.one;
@@ -173,6 +177,17 @@ public class ZMainPaintViewDialog : ZGameDialogBase
                     else
                     {
                         eraseBtn.localScale = Vector3.one * 0.82f;
+                    }
+                });
+        evtComp.Listen<GameEvents.PaintOperationChanged>(evt =>
+                {
+                    if (evt.operation == ZPaintOperation.BOOSTER)
+                    {
+                        mPaintController.CurrentBooster = evt.booster;
+                    }
+                    else
+                    {
+                        mPaintController.CurrentBrush = evt.brush;
                     }
                 });
         evtComp.Listen<GameEvents.BannerState>(evt =>
@@ -227,7 +242,7 @@ public class ZMainPaintViewDialog : ZGameDialogBase
                              if (!CheckAutoScale(cdata.position))
                              {
                                  var color_index = Singleton<ZGameScene>.Instance.GetPixelIndexByScreenPos(cdata.position);
-                                 bool showParticle = Singleton<ZGameScene>.Instance.ClickOn(color_index, cdata.position, AlphaFromScale());
+                                 bool showParticle = UseBooster(color_index) || Singleton<ZGameScene>.Instance.ClickOn(color_index, cdata.position, AlphaFromScale());
                                  if (showParticle)
                                  {
                                      var vector = Singleton<ZGameScene>.Instance.CenterOfTile(color_index);
@@ -269,6 +284,51 @@ public class ZMainPaintViewDialog : ZGameDialogBase
                  }
                 );
         particle.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// With a booster selected that may still be used, paints the cells ZPixelPickUtil picks from
+    /// the index with their own colours instead of the brush, and uses one booster up if any was
+    /// painted.
+    /// </summary>
+    private bool UseBooster(PixelIndex index)
+    {
+        string booster = mPaintController.CurrentBooster;
+        if (mPaintController.operation != ZPaintOperation.BOOSTER || !index.Valid(mPixelLevel)
+            || (Singleton<ZGameRuntime>.Instance.userData.paintData.GetBoosterCount(booster) <= 0
+                && !Singleton<ZGameRuntime>.Instance.userSubscriptionData.HasActiveSubscription()))
+        {
+            return false;
+        }
+        List<PixelIndex> cells = new List<PixelIndex>();
+        if (booster == "bucket")
+        {
+            foreach (PixelIndex[] ring in ZPixelPickUtil.GetBucketPixels(mPixelLevel, index))
+            {
+                cells.AddRange(ring);
+            }
+        }
+        else
+        {
+            cells = ZPixelPickUtil.GetBombPixels(mPixelLevel, index, 2, 1);
+        }
+        short brush = mPixelLevel.CurrentBrush;
+        bool painted = false;
+        foreach (PixelIndex cell in cells)
+        {
+            mPixelLevel.CurrentBrush = mPixelLevel.GetBrush(cell);
+            if (mPixelLevel.CurrentBrush != 0 && Singleton<ZPixelLevelManager>.Instance.GetUserPaintColor(mPixelLevel, cell.x, cell.y) != mPixelLevel.CurrentBrush)
+            {
+                painted |= Singleton<ZPixelLevelManager>.Instance.UserPaint(mPixelLevel, cell.x, cell.y);
+            }
+        }
+        mPixelLevel.CurrentBrush = brush;
+        Singleton<ZGameScene>.Instance.Redraw(AlphaFromScale(), true);
+        if (painted)
+        {
+            GetEventComp().Send(GameEvents.PaintUseBooster.Create(booster));
+        }
+        return true;
     }
 
     private bool CheckAutoScale(Vector2 pos)

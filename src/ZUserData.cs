@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 public class ZUserData
 {
     /// <summary>
-    /// 3 adds the booster data, 4 the festival event, 5 the import count.
+    /// 3 adds the booster data and the ad data, 4 the festival event, 5 the import count.
     /// </summary>
     public static readonly int DATA_VERSION = 5;
 
@@ -36,11 +36,13 @@ public class ZUserData
 
     public ZUserPaintData paintData;
     public ZUserFestivalEventData festivalEvent;
+    public ZUserAdData adData;
 
     public ZUserData()
     {
         paintData = new ZUserPaintData(this);
         festivalEvent = new ZUserFestivalEventData(this);
+        adData = new ZUserAdData(this);
     }
 	
     public string GetUserId()
@@ -218,6 +220,7 @@ public class ZUserData
                 bw.Write(_accumulatedFinishCount);
                 bw.Write(_tryPaintCount);
                 paintData.Save(bw);
+                adData.Save(bw);
                 festivalEvent.Save(bw);
                 bw.Write(_importImageCount);
             }
@@ -276,6 +279,7 @@ public class ZUserData
                 }
 
                 paintData.Load(version, br);
+                adData.Load(version, br);
                 festivalEvent.Load(version, br);
                 if (version >= 5 && !GameUtils.EOF(br))
                 {

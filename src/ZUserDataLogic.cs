@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Turns a rewarded ad that finished with a reward into what it was shown for (a level unlock).
+/// Turns a rewarded ad that finished with a reward into what it was shown for (a level unlock or a
+/// free booster).
 /// </summary>
 public class ZUserDataLogic : ZLogicBase
 {
@@ -20,6 +21,12 @@ public class ZUserDataLogic : ZLogicBase
                 Singleton<ZGameRuntime>.Instance.userData.UnlockVideoLevel(pic);
                 com.Send(GameEvents.VideoLevelUnlocked.Create(pic));
                 com.Send(GameEvents.EnterLevel.Create(pic));
+            }
+            else if (evt.reason == ZAdLogic.ShowVideoReason.FREE_BOOSTER && evt.data != null)
+            {
+                // A booster video gives one of that booster and counts against the day's videos.
+                Singleton<ZGameRuntime>.Instance.userData.paintData.AddRvBoosterUsed((string)evt.data);
+                com.Send(GameEvents.PaintAddBooster.Create((string)evt.data, 1));
             }
         });
     }

@@ -306,6 +306,7 @@ public class ZUserSubscriptionData
                     _subscriptions[i].SaveToStream(bw);
                 }
             }
+            ZEventManager.Instance.Send(GameEvents.IAP_SubscriptionStatus.Create(GetActiveSubscriptions()));
             return true;
         }
         catch (System.Exception ex)
@@ -343,6 +344,7 @@ public class ZUserSubscriptionData
                     }
                 }
             }
+            ZEventManager.Instance.Send(GameEvents.IAP_SubscriptionStatus.Create(GetActiveSubscriptions()));
             return true;
         }
         catch (System.Exception ex)

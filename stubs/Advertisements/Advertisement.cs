@@ -108,6 +108,7 @@ namespace UnityEngine.Advertisements
             }
 
             isShowing = true;
+            Debug.Log("[unity] rewarded video " + placementId + " shown");
             s_refilling.Add(placementId);
             StandIn.Post(() =>
             {

@@ -85,6 +85,7 @@ namespace AudienceNetwork
                 return false;
             }
             _loaded = false;
+            UnityEngine.Debug.Log("[facebook] interstitial " + _placementId + " shown");
             StandIn.Post(() =>
             {
                 if (!_disposed)

@@ -107,10 +107,12 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
+            UnityEngine.Debug.Log("[admob] banner " + _adUnitId + " shown");
         }
 
         public void Hide()
         {
+            UnityEngine.Debug.Log("[admob] banner " + _adUnitId + " hidden");
         }
 
         public void Destroy()
@@ -167,6 +169,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             _loaded = false;
+            UnityEngine.Debug.Log("[admob] interstitial " + _adUnitId + " shown");
             StandIn.Post(() =>
             {
                 if (!_destroyed)
@@ -231,6 +234,7 @@ namespace GoogleMobileAds.Api
             {
                 return;
             }
+            UnityEngine.Debug.Log("[admob] rewarded video " + _loadedAdUnitId + " shown");
             _loadedAdUnitId = null;
             StandIn.Post(() =>
             {

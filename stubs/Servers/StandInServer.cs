@@ -69,9 +69,10 @@ namespace StandIn.Servers
     }
 
     /// <summary>
-    /// The game's login server: answers {"content": ...} with the server-side content kept in the
-    /// file named by the setting STANDIN_LOGIN_CONTENT (its dynVersion, config tables and ads
-    /// table), or {"dynVersion":0} when there is none.
+    /// The game's login server: prints each login body it gets ("login server: ...") and answers
+    /// {"content": ...} with the server-side content kept in the file named by the setting
+    /// STANDIN_LOGIN_CONTENT (its dynVersion, config tables and ads table), or {"dynVersion":0}
+    /// when there is none.
     /// </summary>
     public static class LoginServer
     {
@@ -79,9 +80,29 @@ namespace StandIn.Servers
         {
             return new StandInServer((path, body) =>
             {
+                Console.WriteLine("login server: " + body);
                 string file = Environment.GetEnvironmentVariable("STANDIN_LOGIN_CONTENT");
                 string content = !string.IsNullOrEmpty(file) && File.Exists(file) ? File.ReadAllText(file) : "{\"dynVersion\":0}";
                 return "{\"content\":" + content + "}";
+            });
+        }
+    }
+
+    /// <summary>
+    /// The ad mediation server (ZAdConfigManager's ad-config address): answers
+    /// {"content":{"floors":...}} with the floors kept in the file named by the setting
+    /// STANDIN_AD_FLOORS ({"fullscreen":[{ecpm,partner,unit}],"banner":[...],"video_interstitial":[...]}),
+    /// or empty lists when there is none.
+    /// </summary>
+    public static class AdConfigServer
+    {
+        public static StandInServer Start()
+        {
+            return new StandInServer((path, body) =>
+            {
+                string file = Environment.GetEnvironmentVariable("STANDIN_AD_FLOORS");
+                string floors = !string.IsNullOrEmpty(file) && File.Exists(file) ? File.ReadAllText(file) : "{\"fullscreen\":[],\"banner\":[],\"video_interstitial\":[]}";
+                return "{\"content\":{\"floors\":" + floors + "}}";
             });
         }
     }

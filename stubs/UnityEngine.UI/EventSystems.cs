@@ -161,14 +161,19 @@ namespace UnityEngine.EventSystems
             return g.End(true);
         }
 
-        /// <summary>Press at from, move to to in steps (a frame after each), release: begin-drag on the first
-        /// move, a drag each step, then pointer-up, click (if the press and the drag are one object, as Unity
-        /// does; the data says dragging) and end-drag.</summary>
-        public static bool Drag(GameObject target, Vector2 from, Vector2 to, int steps)
+        /// <summary>Press at from (held still for holdSeconds, if given), move to to in steps (a frame after each),
+        /// release: begin-drag on the first move, a drag each step, then pointer-up, click (if the press and the
+        /// drag are one object, as Unity does; the data says dragging) and end-drag.</summary>
+        public static bool Drag(GameObject target, Vector2 from, Vector2 to, int steps, float holdSeconds = 0)
         {
             Gesture g = Gesture.Begin(target, from);
             if (g == null) return false;
             EngineLoop.Frame();
+            for (int i = (int)Math.Ceiling(holdSeconds / EngineLoop.FrameTime - 1e-3); i > 0; i--)
+            {
+                g.Feed(TouchPhase.Stationary);
+                EngineLoop.Frame();
+            }
             steps = Math.Max(1, steps);
             for (int i = 1; i <= steps; i++)
             {

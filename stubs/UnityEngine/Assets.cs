@@ -254,6 +254,10 @@ namespace UnityEngine
                     target = tr.gameObject.GetComponent(t);
                 if (target == null) target = root.GetComponentsInChildren<Component>(true).FirstOrDefault(c => t.IsInstanceOfType(c));
                 if (target == null) throw new Exception("Prefab " + root.name + ": no " + typeName + " for " + s);
+                // An object argument (a GameObject or component) is a path in the prefab, as Unity keeps a reference.
+                Type argType = t.GetMethods(All).FirstOrDefault(mi => mi.Name == method && mi.GetParameters().Length == 1)?.GetParameters()[0].ParameterType;
+                if (arg != null && argType != null && typeof(Object).IsAssignableFrom(argType))
+                    arg = Convert(argType, JsonDocument.Parse(JsonSerializer.Serialize(arg)).RootElement, owner, root);
                 evt.persistentCalls.Add(new PersistentCall { target = target, methodName = method, argument = arg });
             }
         }
@@ -435,7 +439,7 @@ namespace UnityEngine
             {
                 UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(t, true);
                 foreach (PersistentCall c in evt.persistentCalls)
-                    copy.persistentCalls.Add(new PersistentCall { target = (Object)Remap(c.target, map, depth), methodName = c.methodName, argument = c.argument });
+                    copy.persistentCalls.Add(new PersistentCall { target = (Object)Remap(c.target, map, depth), methodName = c.methodName, argument = Remap(c.argument, map, depth) });
                 return copy;
             }
             if (depth < 7 && t.IsSerializable && !(v is IDictionary) && !(v is Delegate))

@@ -84,6 +84,7 @@ public class Vungle
         {
             return;
         }
+        UnityEngine.Debug.Log("[vungle] rewarded video " + placementId + " shown");
         Post(() =>
         {
             onAdStartedEvent?.Invoke(placementId);
