@@ -159,6 +159,7 @@ public static class Program
             case "wait": EngineLoop.RunSeconds(F(a[1])); break;
             case "pause": EngineLoop.Broadcast("OnApplicationPause", true); break;
             case "resume": EngineLoop.Broadcast("OnApplicationPause", false); break;
+            case "gallery": StandIn.Device.AndroidDevice.GalleryPicture = System.IO.Path.GetFullPath(a[1]); break;
             case "quit": Application.Quit(); return false;
             default: throw new Exception("unknown command " + a[0]);
         }
@@ -241,7 +242,7 @@ public static class Program
         RawImage raw = t.GetComponent<RawImage>();
         if (raw != null && raw.texture != null) sb.Append(" texture=").Append(raw.texture.width).Append('x').Append(raw.texture.height);
         Image image = t.GetComponent<Image>();
-        if (image != null && image.sprite != null) sb.Append(" sprite=").Append(image.sprite.name);
+        if (image != null && image.overrideSprite != null) sb.Append(" sprite=").Append(image.overrideSprite.name);
         Button button = t.GetComponent<Button>();
         if (button != null) sb.Append(button.interactable ? " [button]" : " [button off]");
         if (image != null && !image.enabled) sb.Append(" [image off]");

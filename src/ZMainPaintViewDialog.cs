@@ -754,7 +754,8 @@ public class ZMainPaintViewDialog : ZGameDialogBase
         }
         {
             ZTableImage.Entry entry = ZTableManager.Instance.GetImageByID(mImageId);
-            Singleton<ZTrackingManager>.Instance.LogPlayLevel(entry, (int)(Time.realtimeSinceStartup - mPaintStartTime), clickCount, mPixelLevel.LevelFinished());
+            if (entry != null)
+                Singleton<ZTrackingManager>.Instance.LogPlayLevel(entry, (int)(Time.realtimeSinceStartup - mPaintStartTime), clickCount, mPixelLevel.LevelFinished());
         }
         Singleton<ZGameRuntime>.Instance.userData.TryPaint();
         CloseDialog();

@@ -208,8 +208,9 @@ public class ZPixelLevel
 	public static ZPixelLevel CreateFromFile(string name) {
 		ZPixelLevel level = new ZPixelLevel ();
 		TextAsset asset = Resources.Load ("Levels/" + name) as TextAsset;
-		if (asset != null) {
-			Stream stream=new MemoryStream(asset.bytes);
+		string importFile = Singleton<ZPixelLevelManager>.Instance.ImportLevelPath + "/" + name + ".bytes";
+		if (asset != null || File.Exists (importFile)) {
+			Stream stream=new MemoryStream(asset != null ? asset.bytes : File.ReadAllBytes (importFile));
 			BinaryFormatter formatter=new BinaryFormatter();
 			LevelData data = formatter.Deserialize (stream) as LevelData;
 			level._data = data;

@@ -129,9 +129,20 @@ public class ZPlatformUtilsEditor : ZPlatformUtils
 	}
 
 
+	/// <summary>
+	/// The Editor has no gallery: the picture already at path is taken as it is.
+	/// </summary>
 	public override void ReadGalleryImage(string path, float xLeft, float xRight, float yTop, float yBottom)
 	{
-		Debug.LogError("ReadGalleryImage not supported");
+		Singleton<ZSDKManager>.Instance.ZenSDK_ReadImageDone("0");
+	}
+
+	/// <summary>
+	/// The Editor makes no video, so the request ends as failed.
+	/// </summary>
+	public override void MakeVideo(string path, string namePrefix, int indexStart, int indexEnd, string videoName)
+	{
+		Singleton<ZSDKManager>.Instance.ZenSDK_MakeVideoDone("1:not supported");
 	}
 
 	public override void ShowSystemGdpr(string title, string msg, string ok, string url, string quit, System.Action callback)

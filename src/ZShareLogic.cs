@@ -18,7 +18,7 @@ public class ZShareLogic : ZLogicBase
 
         com.Listen<SDKManagerEvents.SDKManagerCB>(delegate(SDKManagerEvents.SDKManagerCB evt)
         {
-            if (evt.cbType == SDKManagerEvents.CBType.ElsaDex_NativeShareDone)
+            if (evt.cbType == SDKManagerEvents.CBType.ZenSDK_NativeShareDone)
             {
                 string resp = evt.cbStr;
                 // Native replies have the form "code:message", where code "0" means success. For
@@ -37,7 +37,7 @@ public class ZShareLogic : ZLogicBase
                 string msg = resp.Substring(idx + 1);
                 OnShareDone(code == "0", msg);
             }
-            else if (evt.cbType == SDKManagerEvents.CBType.ElsaDex_MakeVideoDone)
+            else if (evt.cbType == SDKManagerEvents.CBType.ZenSDK_MakeVideoDone)
             {
                 string resp = evt.cbStr;
                 int idx = resp.IndexOf(":");

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Turns a rewarded ad that finished with a reward into what it was shown for (a level unlock or a
-/// free booster).
+/// Turns a rewarded ad that finished with a reward into what it was shown for (a level unlock, a
+/// free booster or a turned holiday picture).
 /// </summary>
 public class ZUserDataLogic : ZLogicBase
 {
@@ -27,6 +27,12 @@ public class ZUserDataLogic : ZLogicBase
                 // A booster video gives one of that booster and counts against the day's videos.
                 Singleton<ZGameRuntime>.Instance.userData.paintData.AddRvBoosterUsed((string)evt.data);
                 com.Send(GameEvents.PaintAddBooster.Create((string)evt.data, 1));
+            }
+            else if (evt.reason == ZAdLogic.ShowVideoReason.TURN_IMAGE && evt.data != null)
+            {
+                // A holiday picture's video opens it in the event and turns its cover.
+                Singleton<ZGameRuntime>.Instance.userData.festivalEvent.OpenImage((int)evt.data);
+                com.Send(GameEvents.VideoLevelTurned.Create((int)evt.data));
             }
         });
     }
