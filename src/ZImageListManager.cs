@@ -51,9 +51,10 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 		{
 			int i = 0;
 			while (i < paintedImageIds.Length) {
-				// Find returns null for a painted id that is not in the table, and that null is
-				// still added.
-				paintedImageEntries.Add (imageEntries.Find (entry => entry.imageId == paintedImageIds [i]));
+				// Find returns null for a painted id that is not in the table: an imported picture
+				// gets its own entry, any other such null is still added.
+				var found = imageEntries.Find (entry => entry.imageId == paintedImageIds [i]);
+				paintedImageEntries.Add (found != null || paintedImageIds [i] < Singleton<ZPixelLevelManager>.Instance.GetImportIdByIndex (0) ? found : new ZImageImportEntry (paintedImageIds [i], false));
 				i += 1;
 			}
 		}

@@ -129,6 +129,6 @@ public class AdTests
         Assert.DoesNotContain("] interstitial", newUser);
         Assert.Contains(Inter, After(output, "key escape", 3)); // the third painted picture ends the new-user time
         Assert.Contains("Show ad too often", After(output, "click " + Row + "/Left", 2)); // interstitial_cooldown 30 s
-        Assert.Contains("No ad for the paused time", After(output, "resume")); // return_game_ads_cool_down 3 s
+        Assert.Contains("No ad for the paused time", After(output, "resume")); // return_game_ads_cool_down 30 s
     }
 }

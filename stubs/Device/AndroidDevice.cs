@@ -135,7 +135,7 @@ namespace StandIn.Device
 
         private static void shareVideo(string title, string content, string url, string video)
         {
-            Open("share video " + video);
+            Open("share video " + video + " \"" + title + "\" \"" + content + "\" " + url);
             Reply("ZenSDK_NativeShareDone", "0:" + Path.GetFileName(video));
         }
 
