@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -190,19 +189,6 @@ public static class GameUtils
         }
         PlayerPrefs.SetInt(key, 1);
         return true;
-    }
-
-    public static bool IsPointerOverUIObject()
-    {
-        if (EventSystem.current == null)
-        {
-            return false;
-        }
-        PointerEventData eventData = new PointerEventData(EventSystem.current);
-        eventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-        List<RaycastResult> results = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(eventData, results);
-        return results.Count > 0;
     }
 
     public static string Localization(string tid)

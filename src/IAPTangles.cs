@@ -6,8 +6,6 @@ namespace UnityEngine.Purchasing.Security
     /// </summary>
     public class GooglePlayTangle
     {
-        public static readonly bool IsPopulated = false;
-
         public static byte[] Data()
         {
             return new byte[0];
@@ -16,8 +14,6 @@ namespace UnityEngine.Purchasing.Security
 
     public class AppleTangle
     {
-        public static readonly bool IsPopulated = false;
-
         public static byte[] Data()
         {
             return new byte[0];

@@ -3,11 +3,6 @@
 /// </summary>
 public static class StatusBarManager
 {
-    public static bool IsShown
-    {
-        get { return ZAndroidStatusBar.statusBarState != ZAndroidStatusBar.States.Hidden; }
-    }
-
     public static void Show(bool show)
     {
         ZAndroidStatusBar.statusBarState = show ? ZAndroidStatusBar.States.Visible : ZAndroidStatusBar.States.Hidden;

@@ -3,8 +3,7 @@ using UnityEngine;
 namespace SDKManagerEvents
 {
     /// <summary>
-    /// Which device reply an SDKManagerCB carries. The ElsaDex_ names are the same replies under
-    /// an older name.
+    /// Which device reply an SDKManagerCB carries.
     /// </summary>
     public enum CBType
     {
@@ -13,8 +12,6 @@ namespace SDKManagerEvents
         ZenSDK_NativeShareDone,
         ZenSDK_MakeVideoDone,
         ZenSDK_ReadImageDone,
-        ElsaDex_NativeShareDone = ZenSDK_NativeShareDone,
-        ElsaDex_MakeVideoDone = ZenSDK_MakeVideoDone,
     }
 
     public class SDKManagerCB : ZGameEventBase<SDKManagerCB>

@@ -1,6 +1,6 @@
 // Stand-in for Unity's event system (UnityEngine.EventSystems): event data, the pointer handler
 // interfaces, ExecuteEvents (handlers on an object, or on the first object up its parents that has
-// one), EventSystem.current with RaycastAll over the UI graphics, and PointerInput: the host's way
+// one), EventSystem.current, and PointerInput: the host's way
 // to press, tap, drag and hold on an object, sending the events in the order Unity's input module
 // sends them.
 using System;
@@ -63,26 +63,6 @@ namespace UnityEngine.EventSystems
         }
 
         private void OnEnable() { if (s_Current == null) s_Current = this; }
-
-        /// <summary>Every active, enabled Graphic under a canvas whose screen rectangle holds the point and
-        /// whose raycast filters let it through, topmost (last drawn) first.</summary>
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            List<RaycastResult> hits = new List<RaycastResult>();
-            foreach (GameObject root in EngineLoop.RootObjects)
-                foreach (Graphic g in root.GetComponentsInChildren<Graphic>())
-                    if (g.enabled && g.canvas != null && RectTransformUtility.RectangleContainsScreenPoint((RectTransform)g.transform, eventData.position, null)
-                        && PointerInput.Refuser(g.transform, eventData.position) == null)
-                        hits.Add(new RaycastResult { gameObject = g.gameObject });
-            hits.Reverse();
-            raycastResults.AddRange(hits);
-        }
-    }
-
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
     }
 
     public static class ExecuteEvents
