@@ -37,10 +37,6 @@ public static class ZGameConfig
     /// </summary>
     public static readonly string IAP_VERIFY_SERVER = Setting("ZGAME_IAP_VERIFY_URL", "http://127.0.0.1:8080/iap");
     public static readonly string GAME_NAME_FOR_IAP = "pixelapp";
-    /// <summary>
-    /// Loggly input address without the tag part.
-    /// </summary>
-    public static readonly string LOGGLY_URL = Setting("ZGAME_LOGGLY_URL", "http://127.0.0.1:8080/loggly/inputs/local");
 
     public static readonly int CACHE_AD_OVERDUE_SECONDS = 3600;
     public static readonly int AD_RELOAD_COUNT_LIMIT = 3;

@@ -18,7 +18,7 @@ public class ZIAPLogger : Singleton<ZIAPLogger>
         loggingForm.AddField("User", ZPlatformUtils.Instance.GetUUID());
         loggingForm.AddField("Device_Model", SystemInfo.deviceModel);
         
-		WWW post = new WWW(ZGameConfig.LOGGLY_URL + "/tag/http/", loggingForm);
+		WWW post = new WWW("http://logs-01.loggly.com/inputs/YOUR_LOGGLY_TOKEN/tag/http/", loggingForm);
 
 		// Suspends the coroutine until the post finishes.
 		yield return post;

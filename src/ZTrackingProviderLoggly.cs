@@ -32,7 +32,7 @@ public class ZTrackingProviderLoggly : IZTrackingProvider {
 	/// Runs on ZTrackingManager's coroutine host; the response is not checked.
 	/// </summary>
 	public IEnumerator SendData(WWWForm form) {
-		string lurl = ZGameConfig.LOGGLY_URL + "/tag/GameAnaly/";
+		string lurl = "http://logs-01.loggly.com/inputs/YOUR_LOGGLY_TOKEN/tag/GameAnaly/";
 
 		WWW sendLog = new WWW(lurl, form.data);
 		yield return sendLog;
