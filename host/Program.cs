@@ -48,7 +48,7 @@ public static class Program
         Environment.SetEnvironmentVariable("ZGAME_LOGIN_URL", LoginServer.Start().Url + "login");
         Environment.SetEnvironmentVariable("ZGAME_IAP_VERIFY_URL", IapVerifyServer.Start().Url + "iap");
         // The game posts to Loggly's fixed address; the web layer sends it to the Loggly stand-in.
-        Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", "http://logs-01.loggly.com/=>" + LogglyServer.Start().Url + ";" + Environment.GetEnvironmentVariable("UNITY_URL_REWRITE"));
+        Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", "http://logs-01.loggly.com/=>" + LogglyServer.Start().Url);
         StandIn.Device.AndroidDevice.Register();
         Environment.SetEnvironmentVariable("ZGAME_AD_CONFIG_URL", AdConfigServer.Start().Url + "adconfig");
     }

@@ -143,6 +143,7 @@ public class PurchaseEngineTests
     public void TheVerifyServerRefusesAStoredReceiptAndNothingUnlocks()
     {
         HostRun host = new HostRun();
+        host.Env["UNITY_URL_REWRITE"] = "http://127.0.0.1:=>http://127.0.0.1:1/"; // no setting sends the verification elsewhere
         string data = JsonSerializer.Serialize(new { orderId = "GPA.0001", productId = Week, purchaseToken = "t" });
         string receipt = JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = "GPA.0001",
             Payload = JsonSerializer.Serialize(new { json = data, signature = "" }) });
