@@ -99,7 +99,7 @@ public class HomeTests
         Assert.Equal(new[] { "1001", "1003", "1004", "1007", "1002", "1005", "1008", "1006" }, cells.Select(c => c.Split(' ')[0]));
         Assert.Equal("1001 16x16 Similar", cells[0]);
         Assert.Equal("1003 14x14 Similar Purchase Video", cells[1]);
-        Assert.Equal("1002 12x12 Similar Purchase", cells[4]);
+        Assert.Equal("1002 14x14 Similar Purchase", cells[4]);
 
         // the scroll position is kept for the next start; scrolled past the carousel the tags stick at the top
         string restored = Last(host.Run("screen"));

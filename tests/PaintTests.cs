@@ -211,3 +211,16 @@ public class PaintTests
         Assert.Contains("mesh: 16x16", output);
     }
 }
+
+// The level files J13 rests on, in this process.
+[Collection("engine")]
+public class LevelFileTests
+{
+    [Fact]
+    public void EveryListedLevelIsWideEnoughThatAFirstTapZoomsIn()
+    {
+        ZTableManager.Instance.LoadTables("Tables/0/");
+        foreach (ZTableImage.Entry e in ZTableManager.Instance.GetImage().entries)
+            Assert.True(ZPixelLevel.CreateFromFile(e.Id.ToString()).Width >= 14, e.Id + ": AutoScale (width x 0.08) must pass NearMinScale 1.05");
+    }
+}
