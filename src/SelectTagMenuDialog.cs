@@ -94,7 +94,7 @@ public class SelectTagMenuDialog : ZComponentBase{
         chooseObjs[menuState] = chooseObj;
         indexMenuStateDic[index] = menuState;
 
-        Button btn = obj.GetComponentInChildren<Button>();
+        Button btn = obj.GetComponentInChildren<Button>(true);
         ClickEventListener.Get(btn.gameObject).SetClickEventHandler(OnClickMenu);
     }
 
@@ -112,7 +112,7 @@ public class SelectTagMenuDialog : ZComponentBase{
         ZLocalizeLabel.SetText(tagText, entry.ImageIconTitle);
         tagImage.overrideSprite = Resources.Load(entry.ImageIcon, typeof(Sprite)) as Sprite;
 
-        Button btn = obj.GetComponentInChildren<Button>();
+        Button btn = obj.GetComponentInChildren<Button>(true);
         ClickEventListener.Get(btn.gameObject).SetClickEventHandler(OnClickEvent);
     }
 

@@ -60,7 +60,7 @@ public class ZImageLevelEntry : ZImageListEntry, System.IComparable<ZImageLevelE
 
 	public override bool IsNew {
 		get {
-			return false;
+			return _imageTblEntry.IsNew == 1;
 		}
 	}
 

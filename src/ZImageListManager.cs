@@ -11,6 +11,10 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 	/// Slot 0 holds every image, slot 1 the painted ones.
 	/// </summary>
 	private ZImageLevelList[] mImageList = new ZImageLevelList[2];
+	/// <summary>
+	/// Every image row, event pictures included; the painted list finds its entries here.
+	/// </summary>
+	private ZImageLevelList mTableImageList = null;
 	private ZUserData mUserData = null;
 	/// <summary>
 	/// Menu state per page (MenuState or a group id) and the page's list filtered by it.
@@ -58,7 +62,9 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 				i += 1;
 			}
 		}
-		mImageList [ALL_IMAGE_INDEX] = new ZImageLevelList (imageEntries);
+		mTableImageList = new ZImageLevelList (imageEntries);
+		// An event's pictures are reached only through the event, with its lock and video rules.
+		mImageList [ALL_IMAGE_INDEX] = new ZImageLevelList (imageEntries.FindAll (entry => string.IsNullOrEmpty (entry.imageTblEntry.Event)));
 		mImageList [ALL_IMAGE_INDEX].IsCompletedImageList = false;
 		mImageList [PAINTED_IMAGE_INDEX] = new ZImageLevelList (paintedImageEntries);
 		mImageList [PAINTED_IMAGE_INDEX].IsCompletedImageList = true;
@@ -194,7 +200,7 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 		}
 		// AddImageEntry ignores null, so an id not in the table is saved but never listed and
 		// still raises the event.
-		mImageList [PAINTED_IMAGE_INDEX].AddImageEntry (mImageList [ALL_IMAGE_INDEX].FindImageEntryById (imageId));
+		mImageList [PAINTED_IMAGE_INDEX].AddImageEntry (mTableImageList.FindImageEntryById (imageId));
 		mShownList [PAINTED_IMAGE_INDEX] = null;
 		GetEventComp ().Send (GameEvents.PaintedImageAdded.Create (imageId));
 	}

@@ -25,7 +25,7 @@ public class HolidayTests
         string V = "UIManager/Main_PaintView_Dialog(Clone)";
         string output = host.Run("screen", "click " + Festival, "screen", "click " + Dialog + "Details", "screen", "key escape",
             "click " + Cell(5), "click UIManager/Main_Holiday_Event_Lock_Dialog(Clone)/Purchase", "screen", "key escape",
-            "click " + Cell(3), "click UIManager/Main_Holiday_Event_Turn_Dialog(Clone)/Watch", "click " + Cell(3),
+            "click " + Cell(3), "click UIManager/Main_Holiday_Event_Turn_Dialog(Clone)/Watch", "screen", "click " + Cell(3),
             "click UIManager/Main_New_User_Guide(Clone)/OK", "tap " + V + "/Scroll 360 704",
             "click " + V + "/OpPanel/Brushes/Content/ItemBrushButtonPrefab(Clone)#2/Button", "tap " + V + "/Scroll 331.6 675.2", "screen");
         Assert.Contains(Festival + "/Left text=\"" + (new DateTime(2028, 1, 1) - DateTime.Now.Date).Days + " days left\"", output);
@@ -43,6 +43,8 @@ public class HolidayTests
         Assert.Contains("Main_Holiday_Event_Desc_Dialog(Clone)/Enter/Text text=\"Unlock all pictures\"", output);
         Assert.Contains("dialogs: Main_Home_New_Dialog > Main_Holiday_Event_Dialog > Main_Prompt_Purchase", output);
         Assert.Contains("[admob] rewarded video", output);
+        string turned = After(output, "click UIManager/Main_Holiday_Event_Turn_Dialog(Clone)/Watch");
+        Assert.DoesNotContain(Cell(3) + Cover + "/WaitForOpen", turned.Substring(0, turned.IndexOf("> click", 1))); // opened at once
         Assert.Contains("Item1013 clicked", output);
         Assert.Matches("mesh colours: .*=f2d933ff", After(output, "screen")); // the turned picture paints
 
@@ -51,6 +53,9 @@ public class HolidayTests
         Assert.DoesNotContain(Cell(3) + Cover + "/", again); // turned: open after a restart
         Assert.DoesNotContain("Cooldown text=\"01:00:00\"", again); // the countdown goes on, not restarted
         Assert.Contains(Cell(4) + Cover + "/Lock/Counting", again);
+        // reached only through the event, a painted picture is still in My works
+        string mine = host.Run("key escape", "click UIManager/Main_Home_New_Dialog(Clone)/Bottom/Mine", "screen");
+        Assert.Contains("Pages/Mine/contentNode/List/Viewport/Content/ItemPrefab1(Clone)/Left/Mask/Icon texture=16x16", mine);
     }
 
     static void InDataDir(string dir, Action action)

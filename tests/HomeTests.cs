@@ -97,13 +97,15 @@ public class HomeTests
         string output = host.Run("screen", "drag " + H + "/Pages/Main/contentNode/List 360 300 360 1000", "click " + H + "/Bottom/Mine");
         List<string> cells = Cells(Last(output));
         Assert.Equal(new[] { "1001", "1003", "1004", "1007", "1002", "1005", "1008", "1006" }, cells.Select(c => c.Split(' ')[0]));
-        Assert.Equal("1001 16x16 Similar", cells[0]);
+        Assert.Equal("1001 16x16 Similar New", cells[0]); // is_new 1 in the image table
         Assert.Equal("1003 14x14 Similar Purchase Video", cells[1]);
         Assert.Equal("1002 14x14 Similar Purchase", cells[4]);
+        Assert.Contains(Tag + "1/Image sprite=tag_animals", output);
 
         // the scroll position is kept for the next start; scrolled past the carousel the tags stick at the top
         string restored = Last(host.Run("screen"));
-        Assert.Contains("1015", Ids(restored));
+        Assert.Contains("1009", Ids(restored)); // the last picture: the event's pictures (1010-1015) are not listed
+        Assert.DoesNotContain(Ids(restored), id => id.StartsWith("101"));
         Assert.DoesNotContain("1001", Ids(restored));
         string topTag = H + "/Pages/Main/contentNode/TopTagMenu/Content/3/Text text=\"Food\"";
         Assert.Contains(topTag, restored);
@@ -171,7 +173,7 @@ public class HomeTests
             "click " + Message + "/Two/Left", "screen", "click " + MineRow + "/Left/Delete", "click " + Message + "/Two/Right", "screen"));
         Assert.Empty(Cells(s[0], MineRow)); // none is finished
         Assert.Contains(tags + "-2/choose", s[0]);
-        Assert.Equal(new[] { "1004 16x16 Delete", "1001 16x16 Delete" }, Cells(s[1], MineRow));
+        Assert.Equal(new[] { "1004 16x16 Delete", "1001 16x16 New Delete" }, Cells(s[1], MineRow));
         Assert.StartsWith("dialogs: Main_Home_New_Dialog > Common_Message_Dialog\n", s[2]);
         Assert.Contains(Message + "/Message text=\"Delete this picture? Your progress will be lost.\"", s[2]);
         Assert.Contains(Message + "/Two/Left/Text text=\"No\"", s[2]);
@@ -236,5 +238,33 @@ public class FindSimilarTests
             Assert.Equal(new[] { 1, 1, 1 }, list.ImageListEntries.Take(3).Select(e => e.Group));
             Assert.Equal(0, list.ReorderSimilarImages(5, 8));
         }
+    }
+}
+
+// The tag menu and the art the tables name, in this process.
+[Collection("engine")]
+public class TagMenuTests
+{
+    [Fact]
+    public void EveryIconAndBannerTheTablesNameLoads()
+    {
+        ZTableManager.Instance.LoadTables("Tables/0/");
+        foreach (string path in ZTableManager.Instance.GetGroup().entries.Select(g => g.Icon)
+                     .Concat(ZTableManager.Instance.GetEvent().entries.SelectMany(e => new[] { e.ImageBanner, e.ImageIcon })))
+            Assert.True(UnityEngine.Resources.Load(path, typeof(UnityEngine.Sprite)) != null, path);
+    }
+
+    [Fact]
+    public void AHiddenTopMenuRebuildsItsItemsWhenTheEventEnds()
+    {
+        ZTableManager.Instance.LoadTables("Tables/0/");
+        UnityEngine.GameObject home = UnityEngine.Resources.Load<UnityEngine.GameObject>("Dialogs/Main_Home_New_Dialog");
+        UnityEngine.GameObject top = UnityEngine.Object.Instantiate(home.transform.Find("Pages/Main/contentNode/TopTagMenu").gameObject);
+        top.SetActive(false); // scrolled to the top: ZMainListViewPageMain hides it
+        SelectTagMenuDialog menu = top.GetComponent<SelectTagMenuDialog>();
+        menu.Init(true, ZTableManager.Instance.GetGroup().entries.Select(g => new MenuStateData(false, g.Id)).ToList());
+        Assert.Equal(4, menu.content.childCount);
+        Assert.NotNull(menu.content.GetChild(3).GetComponentInChildren<SuperScrollView.ClickEventListener>(true));
+        UnityEngine.Object.Destroy(top);
     }
 }
