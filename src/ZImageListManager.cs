@@ -8,7 +8,7 @@ public class ZImageListManager : Singleton<ZImageListManager> {
 	public static int PAINTED_IMAGE_INDEX = 1;
 
 	/// <summary>
-	/// Slot 0 holds every image, slot 1 the painted ones.
+	/// Slot 0 holds the main list (every image but the events'), slot 1 the painted ones.
 	/// </summary>
 	private ZImageLevelList[] mImageList = new ZImageLevelList[2];
 	/// <summary>
