@@ -32,13 +32,13 @@ public class ZScreenshotCamera : Singleton<ZScreenshotCamera> {
 
     public string TakeScreenshot(float ratio, string fileName, string saveFolder, bool hasMark = true)
     {
-        /** for current image masking. 2015年9月7日 */
-        ZGameScene.Instance.ChangeisIncrement = false;
-
         if (!Singleton<ZGameScene>.Instance.gameObject.activeSelf)
         {
             return string.Empty;
         }
+
+        /** for current image masking. 2015年9月7日 */
+        ZGameScene.Instance.ChangeisIncrement = false;
 
         // Changes the grid to the ratio of history. PaintPlayingHistory afterwards restores any
         // running replay.
@@ -125,7 +125,7 @@ public class ZScreenshotCamera : Singleton<ZScreenshotCamera> {
         string lastPng = TakeScreenshot(1.0f, "video_" + (index++) + ".png", ZScreenshotCamera.VIDEO_FOLDER, false);
 
         // Six more copies of the final image hold the finished picture at the end.
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < 6 && lastPng != string.Empty; ++i)
         {
             System.IO.File.Copy(lastPng, VideoPath + "/video_" + (index++) + ".png", true);
         }
@@ -138,7 +138,10 @@ public class ZScreenshotCamera : Singleton<ZScreenshotCamera> {
             {
                 for (int j = 1; j <= 7;++j)
                 {
-                    ZPlatformUtils.Instance.CopyStreamingFile(LogoFramePath + "/ani" + j.ToString().PadLeft(4, '0') + ".png", VideoPath + "/video_" + (index++) + ".png");
+                    if (ZPlatformUtils.Instance.CopyStreamingFile(LogoFramePath + "/ani" + j.ToString().PadLeft(4, '0') + ".png", VideoPath + "/video_" + index + ".png"))
+                    {
+                        index++;
+                    }
                 }
             }
         }
@@ -160,9 +163,8 @@ public class ZScreenshotCamera : Singleton<ZScreenshotCamera> {
             System.IO.Directory.CreateDirectory(imageSavePath);
         }
         string imageFilename = imageSavePath + "/" + fileName;
-        // OpenOrCreate does not truncate, so a shorter PNG written over a longer file leaves
-        // trailing old bytes.
-        System.IO.FileStream file = System.IO.File.Open(imageFilename, System.IO.FileMode.OpenOrCreate);
+        // Create truncates, so a shorter PNG written over a longer file leaves no old bytes.
+        System.IO.FileStream file = System.IO.File.Open(imageFilename, System.IO.FileMode.Create);
         System.IO.BinaryWriter writer = new System.IO.BinaryWriter(file);
         writer.Write(bytes);
         file.Close();

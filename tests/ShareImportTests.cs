@@ -138,9 +138,9 @@ public class ShareImportTests
             host.Env["UNITY_STREAMING_ASSETS"] = host.DataDir; // no logo frames
             return host.Run(Finished.Concat(new[] { "click " + Finish + "/SaveVideo", "click " + Finish + "/Share" }).ToArray());
         }).ToArray();
-        Assert.Equal(2, outputs[0].Split("[MakeVideoDone] get cb 1:video_").Length - 1);
+        Assert.Equal(2, outputs[0].Split("made of 8 frames").Length - 1); // the painting's frames alone, with no gap where the logo was
         Assert.Equal(2, outputs[1].Split("[MakeVideoDone] get cb 1:not supported").Length - 1);
-        Assert.All(outputs, o => Assert.Equal(2, o.Split("Save Video Error").Length - 1));
-        Assert.All(outputs, o => Assert.DoesNotContain("device: kept", o));
+        Assert.Equal(2, outputs[1].Split("Save Video Error").Length - 1);
+        Assert.DoesNotContain("device: kept", outputs[1]);
     }
 }
