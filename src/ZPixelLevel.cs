@@ -31,7 +31,7 @@ public class SerializableColor
         }
         else
         {
-            return new Color((float)(255 - r), (float)(255 - g), (float)(255 - b));
+            return new Color((255 - r) / 255.0f, (255 - g) / 255.0f, (255 - b) / 255.0f);
         }
     }
 
@@ -96,7 +96,7 @@ public class ZPixelLevel
                         pallete.Add(c);
                     }
                     short index = (short)pallete.IndexOf(c);
-                    raw[i * width + j] = index;
+                    raw[i * height + j] = index;
                 }
             }
 
@@ -255,7 +255,7 @@ public class ZPixelLevel
 	}
 
 	public short GetBrush(int x, int y){
-		int index = x * Width + y;
+		int index = x * Height + y;
 		if (index >= _data.raw.Length) {
 			Debug.LogError ("Try to get tile out of range " + x + "," + y);
         }

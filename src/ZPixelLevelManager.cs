@@ -106,12 +106,12 @@ public class ZPixelLevelManager : Singleton<ZPixelLevelManager>
     }
 
 	public int PaintDataIndex(ZPixelLevel level, int x, int y){
-		return x * level.Width + y;
+		return x * level.Height + y;
 	}
 
 	public void PaintDataIndexToCoordinate(ZPixelLevel level, int index, out int x, out int y){
-		x = index / level.Width;
-		y = index - x * level.Width;
+		x = index / level.Height;
+		y = index - x * level.Height;
 	}
 
 	public short GetUserPaintColor(ZPixelLevel level, int x, int y){
@@ -176,7 +176,10 @@ public class ZPixelLevelManager : Singleton<ZPixelLevelManager>
                 Singleton<ZImageListManager>.Instance.UpdatePaintedImage(PixelLevelNameToID(level.LevelId));
                 return true;
             }
-            RefreshLevelFinished(level, brush);
+            if (oldColor != brush)
+            {
+                RefreshLevelFinished(level, brush);
+            }
         }
         else
         {
@@ -282,10 +285,10 @@ public class ZPixelLevelManager : Singleton<ZPixelLevelManager>
 			for (int j = 0; j < level.Height; j++) {
 				short b = level.GetBrush (i, j);
 				if (b != 0) {
+					bool painted = GetUserPaintColor (level, i, j) == b;
 					mSave [level.LevelId].history.Add (PaintDataIndex(level, i, j));
 					mSave[level.LevelId].image[PaintDataIndex(level, i, j)] = level.GetBrush(i, j);
-                    mSave [level.LevelId].history.Add (PaintDataIndex(level, i, j));
-					if(level.CorrectPaintOneTile(b)){
+					if(!painted && level.CorrectPaintOneTile(b)){
 						GetEventComp().Send((ZGameEvent)PixelLevelEvents.ColorFinished.Create(b, true));
 					}
 					if(level.LevelFinished()){

@@ -18,7 +18,7 @@ public static class ZPixelPickUtil
         attached.Add(start);
         // Cells are marked visited when queued, not when expanded, so a cell reached from two
         // neighbours in the same ring is added only once.
-        visited[start.x * level.Width + start.y] = true;
+        visited[start.x * level.Height + start.y] = true;
 
         Vector2Int[] offsets = new Vector2Int[]
         {
@@ -36,7 +36,7 @@ public static class ZPixelPickUtil
                 foreach (Vector2Int offset in offsets)
                 {
                     PixelIndex near = new PixelIndex(pixel.x + offset.x, pixel.y + offset.y);
-                    int index = near.x * level.Width + near.y;
+                    int index = near.x * level.Height + near.y;
 
                     // Valid is checked before visited is read, so the computed index is only used
                     // for cells that pass Valid.

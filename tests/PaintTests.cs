@@ -224,3 +224,82 @@ public class LevelFileTests
             Assert.True(ZPixelLevel.CreateFromFile(e.Id.ToString()).Width >= 14, e.Id + ": AutoScale (width x 0.08) must pass NearMinScale 1.05");
     }
 }
+
+// The cell rules J11-J17 rest on, in this process, on pictures made as an import makes them.
+[Collection("engine")]
+public class PaintRuleTests
+{
+    static readonly string Dir = Path.Combine(Path.GetTempPath(), "pixel-test-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>A w x h picture of one colour, or of a colour a cell, saved as the import id and loaded.</summary>
+    static ZPixelLevel Level(int id, int w, int h, bool oneColour)
+    {
+        UnityEngine.Texture2D tex = new UnityEngine.Texture2D(w, h);
+        for (int x = 0; x < w; x++)
+            for (int y = 0; y < h; y++) tex.SetPixel(x, y, oneColour ? UnityEngine.Color.red : new UnityEngine.Color(x / 4f, y / 4f, 0.5f));
+        ZPixelLevel.LevelData data = new ZPixelLevel.LevelData();
+        data.InitWithTexture(tex);
+        Directory.CreateDirectory(ZPixelLevelManager.Instance.ImportLevelPath);
+        using (FileStream fs = File.Create(ZPixelLevelManager.Instance.ImportLevelPath + "/" + id + ".bytes"))
+#pragma warning disable SYSLIB0011
+            new BinaryFormatter().Serialize(fs, data);
+#pragma warning restore SYSLIB0011
+        return ZPixelLevel.CreateFromFile(id.ToString());
+    }
+
+    [Fact]
+    public void WideAndTallPicturesKeepEveryCellAndTheBucketFillsThemWhole()
+    {
+        PurchaseEngineTests.InDataDir(Dir, () =>
+        {
+            foreach ((int w, int h) in new[] { (3, 2), (2, 3) })
+            {
+                ZPixelLevel level = Level(29000 + w, w, h, false);
+                for (int x = 0; x < w; x++)
+                    for (int y = 0; y < h; y++) Assert.Equal(x * h + y + 1, level.GetBrush(x, y)); // colours numbered in the order read
+                Assert.Equal(w * h, ZPixelPickUtil.GetBucketPixels(Level(29010 + w, w, h, true), new PixelIndex(0, 0)).Sum(ring => ring.Length));
+            }
+        });
+    }
+
+    [Fact]
+    public void PaintingAPaintedCellAgainCountsItOnceAndInvertedColoursStayBelowOne()
+    {
+        PurchaseEngineTests.InDataDir(Dir, () =>
+        {
+            ZTableManager.Instance.LoadTables("Tables/0/");
+            ZImageListManager.Instance.Init(ZTableManager.Instance.GetImage(), new ZUserData());
+            ZPixelLevel level = Level(29020, 2, 2, true);
+            level.Init(null);
+            ZPixelLevelManager.Instance.UserPaint(level, 0, 0);
+            ZPixelLevelManager.Instance.UserPaint(level, 0, 0);
+            level.CurrentBrush = 0;
+            ZPixelLevelManager.Instance.UserPaint(level, 0, 0); // the eraser
+            Assert.True(level.LevelNoStart());
+        });
+        UnityEngine.Color c = new SerializableColor { r = 255, g = 51, b = 0 }.Invert(false);
+        Assert.Equal(new[] { 0f, 0.8f, 1f }, new[] { c.r, c.g, c.b });
+    }
+
+    [Fact]
+    public void AScreenshotWhileThePaintingIsHiddenLeavesTheFinishedPulseOn()
+    {
+        PurchaseEngineTests.InDataDir(Dir, () =>
+        {
+            ZPixelLevel level = Level(29030, 2, 2, true);
+            level.Init(new Dictionary<int, short> { { 0, 1 }, { 1, 1 }, { 2, 1 }, { 3, 1 } }); // finished
+            UnityEngine.GameObject camera = new UnityEngine.GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<UnityEngine.Camera>();
+            UnityEngine.GameObject sceneGo = new UnityEngine.GameObject("ZGameScene");
+            sceneGo.AddComponent<ZGridMesh>();
+            ZGameScene scene = sceneGo.AddComponent<ZGameScene>();
+            scene.Init(level);
+            scene.CopyShape(new UnityEngine.GameObject("rect").GetComponent<UnityEngine.RectTransform>());
+            scene.ChangeisIncrement = true;
+            scene.gameObject.SetActive(false);
+            Assert.Equal("", ZScreenshotCamera.Instance.TakeScreenshot(1, "shot.png", "screenshot"));
+            Assert.True((bool)typeof(ZGameScene).GetField("_increment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(scene));
+            camera.SetActive(false);
+        });
+    }
+}

@@ -98,7 +98,7 @@ public class PurchaseEngineTests
     class Owner : ZComponentBase { }
 
     /// <summary>Runs the game's file code against another data folder.</summary>
-    static void InDataDir(string dir, Action action)
+    internal static void InDataDir(string dir, Action action)
     {
         string old = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
