@@ -74,9 +74,9 @@ public struct LABColor
         float var_B = c.b;
 
         // The linear branch for values at or below 0.04045 keeps the curve continuous near black.
-        float rr = (var_R > 0.04045f) ? Mathf.Pow((var_R + 0.055f) / 1.055f, 2.2f) : (var_R / 12.92f);
-        float tg = (var_G > 0.04045f) ? Mathf.Pow((var_G + 0.055f) / 1.055f, 2.2f) : (var_G / 12.92f);
-        float bb = (var_B > 0.04045f) ? Mathf.Pow((var_B + 0.055f) / 1.055f, 2.2f) : (var_B / 12.92f);
+        float rr = (var_R > 0.04045f) ? Mathf.Pow((var_R + 0.055f) / 1.055f, 2.4f) : (var_R / 12.92f);
+        float tg = (var_G > 0.04045f) ? Mathf.Pow((var_G + 0.055f) / 1.055f, 2.4f) : (var_G / 12.92f);
+        float bb = (var_B > 0.04045f) ? Mathf.Pow((var_B + 0.055f) / 1.055f, 2.4f) : (var_B / 12.92f);
 
         float x = rr * 0.4124f + tg * 0.3576f + bb * 0.1805f;
         float y = rr * 0.2126f + tg * 0.7152f + bb * 0.0722f;
@@ -481,14 +481,14 @@ public class ZPixelTool : MonoBehaviour
         }
 
         /// <summary>
-        /// Never returns 0, so equal differences are ordered arbitrarily by the sort.
+        /// Returns 0 for equal differences, which the sort may then order either way.
         /// </summary>
         public int CompareTo(ColorDiff obj)
         {
             if (diff - obj.diff > 0)
                 return 1;
 
-            return -1;
+            return diff - obj.diff < 0 ? -1 : 0;
         }
     }
 }
