@@ -30,17 +30,17 @@ public class ZMainImportTransferDialog : ZGameDialogBase
 
         if (File.Exists(ZImportImageLogic.ReadImagePath))
         {
-            // Placeholder size only; LoadImage resizes the texture. If reading the file fails, the
-            // 10x10 placeholder is still used as the source.
+            // Placeholder size only; LoadImage resizes the texture. If reading the file fails, no
+            // source is set, as when the file is missing.
             Texture2D cutImage = new Texture2D(10, 10);
             try
             {
                 byte[] fileData = File.ReadAllBytes(ZImportImageLogic.ReadImagePath);
                 cutImage.LoadImage(fileData);
+                _originImage = cutImage;
             }
             catch (System.Exception)
             { }
-            _originImage = cutImage;
         }
 
         // The slider's value is read as 0 to 1; size and colour are linear in it.

@@ -130,10 +130,8 @@ public class ZMainPaintViewDialog : ZGameDialogBase
 
     private void SetParticleScale()
     {
-        // The early return also skips shrinking: after a zoom-out, LastLocalScale keeps the larger
-        // value, so the particle size only follows the scale upward until it passes that mark
-        // again.
-        if (scroll.content.localScale.x - LastLocalScale <= 0.01f)
+        // Changes of 0.01 or less either way keep the particle as it is.
+        if (Mathf.Abs(scroll.content.localScale.x - LastLocalScale) <= 0.01f)
         {
             return;
         }
