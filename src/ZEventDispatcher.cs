@@ -36,7 +36,11 @@ internal abstract class ZEventDispatcher
         }
         dispactchingLevel--;
 
-        // Sweeps out listeners that were marked during the pass.
+        // Sweeps out listeners that were marked during the pass, once the outermost pass is done.
+        if (dispactchingLevel > 0)
+        {
+            return;
+        }
         for (int i = listeners.Count - 1; i >= 0; i--)
         {
             ZEventListener listener = listeners[i];

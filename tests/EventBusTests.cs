@@ -32,5 +32,19 @@ public class EventBusTests
         sender.GetEventComp().Send(GameEvents.GameStart.Create());
         sender.GetEventComp().NotifyProperty<GameEvents.BannerState>();
         Assert.Equal(before, got.Count);
+
+        // a listener drops the two older ones and sends again: the inner pass must not sweep under the outer one
+        ZGameEventComponent ec = sender.GetEventComp();
+        ZEventListener a = ec.Listen<GameEvents.GameStart>(e => got.Add("a")), b = ec.Listen<GameEvents.GameStart>(e => got.Add("b"));
+        ec.Listen<GameEvents.GameStart>(e =>
+        {
+            got.Add("c");
+            if (got.Count > before + 1) return;
+            ZEventManager.Instance.RemoveListener(a);
+            ZEventManager.Instance.RemoveListener(b);
+            ec.Send(GameEvents.GameStart.Create());
+        });
+        ec.Send(GameEvents.GameStart.Create());
+        Assert.Equal(new[] { "c", "c" }, got.GetRange(before, got.Count - before));
     }
 }
