@@ -43,6 +43,8 @@ public class SelectTagMenuDialog : ZComponentBase{
             itemList.Remove(item);
             GameObject.DestroyImmediate(item);
         }
+        chooseObjs.Clear();
+        indexMenuStateDic.Clear();
         mIsTop = isTop;
         itemPrefab.SetActive(false);
         minPosX = transform.GetComponent<RectTransform>().rect.width - itemWidth * list.Count;

@@ -262,9 +262,13 @@ public class TagMenuTests
         UnityEngine.GameObject top = UnityEngine.Object.Instantiate(home.transform.Find("Pages/Main/contentNode/TopTagMenu").gameObject);
         top.SetActive(false); // scrolled to the top: ZMainListViewPageMain hides it
         SelectTagMenuDialog menu = top.GetComponent<SelectTagMenuDialog>();
-        menu.Init(true, ZTableManager.Instance.GetGroup().entries.Select(g => new MenuStateData(false, g.Id)).ToList());
+        List<MenuStateData> groups = ZTableManager.Instance.GetGroup().entries.Select(g => new MenuStateData(false, g.Id)).ToList();
+        menu.Init(true, groups);
         Assert.Equal(4, menu.content.childCount);
         Assert.NotNull(menu.content.GetChild(3).GetComponentInChildren<SuperScrollView.ClickEventListener>(true));
+        // an event starts: its tab comes first, and the menu places the chosen "all" tab as the second, not the first
+        menu.Init(true, groups.Prepend(new MenuStateData(true, ZTableManager.Instance.GetEvent().entries[0].Id)).ToList());
+        Assert.Equal(-240, menu.content.localPosition.x);
         UnityEngine.Object.Destroy(top);
     }
 }
