@@ -9,8 +9,7 @@ public class ZUIScrollView : ScrollRect
     public override void OnBeginDrag(PointerEventData eventData)
     {
         Vector2 delta = Vector2.zero;
-        Touch touch = Input.GetTouch(0);
-        delta = touch.deltaPosition;
+        delta = eventData.delta;
         bool canDrag = false;
         if (vertical)
         {
