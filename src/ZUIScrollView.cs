@@ -31,11 +31,11 @@ public class ZUIScrollView : ScrollRect
             canDrag = Mathf.Abs(delta.x) > Mathf.Abs(delta.y);
             if (canDrag)
             {
-                if (delta.x > 0 && horizontalNormalizedPosition >= 0.999f)
+                if (delta.x < 0 && horizontalNormalizedPosition >= 0.999f)
                 {
                     canDrag = false;
                 }
-                else if (delta.x < 0 && horizontalNormalizedPosition <= 0.001f)
+                else if (delta.x > 0 && horizontalNormalizedPosition <= 0.001f)
                 {
                     canDrag = false;
                 }
