@@ -69,7 +69,7 @@ public class ZPageIndicator : ZComponentBase {
     /// </summary>
     void UpdateIcons()
     {
-        if(_iconList.Count == _count)
+        if(_iconList.Count == _count && _iconList[_count - 1].gameObject.activeSelf)
         {
             return;
         }

@@ -31,4 +31,20 @@ public class UiPartsTests
         Assert.Equal(1, parent.begun);
         Object.Destroy(parent.gameObject);
     }
+
+    [Fact]
+    public void PageDotsHiddenByALowerCountShowAgainWhenItRises()
+    {
+        GameObject go = new GameObject("dots");
+        go.SetActive(false);
+        ZPageIndicator dots = go.AddComponent<ZPageIndicator>();
+        dots._icon = new GameObject("dot").AddComponent<UnityEngine.UI.Image>();
+        dots._icon.transform.SetParent(go.transform);
+        go.SetActive(true);
+        dots.count = 3;
+        dots.count = 1;
+        dots.count = 3;
+        Assert.Equal(3, go.GetComponentsInChildren<UnityEngine.UI.Image>().Length);
+        Object.Destroy(go);
+    }
 }
