@@ -68,16 +68,16 @@ public class ZMainHolidayEventDialog : ZGameDialogBase
 
     public void SetData(int eventId) {
         screenWidth = Rect.rect.width;
-        // A width of exactly 720 keeps two items per row, yet the grid resizing in
-        // OnGetItemByIndex uses >= 720 and so still applies at 720.
+        // A width of exactly 720 keeps two items per row, and the grid resizing in
+        // OnGetItemByIndex applies only above 720, with three per row.
         if (screenWidth > 720) {
             mItemCountPerRow = 3;
         }
         else {
             mItemCountPerRow = 2;
         }
-        // Item width always divides the screen into three columns, even when only two items fit
-        // per row; e.g. a width of 720 gives 720/3-20 = 220, and row height 223.
+        // Item width divides the screen into three columns; e.g. a width of 900 gives 900/3-20 =
+        // 280, and row height 283.
         mItemWidth = screenWidth / 3 - 20;
         mItemHeigth = mItemWidth+3;
 
@@ -151,7 +151,7 @@ public class ZMainHolidayEventDialog : ZGameDialogBase
         if (item.IsInitHandlerCalled == false) {
             item.IsInitHandlerCalled = true;
             itemScript.Init(mItemCountPerRow);
-            if (screenWidth >= 720) {
+            if (screenWidth > 720) {
                 var gridLayoutGroup = item.GetComponent<GridLayoutGroup>();
                 gridLayoutGroup.cellSize = new Vector2(mItemWidth, mItemWidth);
                 gridLayoutGroup.padding = new RectOffset(21, 0, 0,0);
@@ -161,7 +161,7 @@ public class ZMainHolidayEventDialog : ZGameDialogBase
         }
 
         for (int i = 0; i < mItemCountPerRow; i++) {
-            if (screenWidth >= 720) {
+            if (screenWidth > 720) {
                 itemScript.mItemList[i].SetMaskImageWigth(mItemWidth);
             }
             // Slots past the last picture in the final row are hidden, e.g. 7 pictures at 2 per
