@@ -160,7 +160,7 @@ public class ZMainHomeNewDialog : ZGameDialogBase
         mAdoffset = new Vector2(0, ZPlatformUtils.Instance.ConvertAdSize(addY));
         // The ad offset is converted into the bottom bar's local space so its y value matches
         // sizeDelta units.
-        mAdoffset = mBottomButtonRect.InverseTransformPoint(mAdoffset);
+        mAdoffset = mBottomButtonRect.InverseTransformVector(mAdoffset);
     }
 
     protected override bool HasBannerAd() {
