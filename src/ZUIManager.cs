@@ -96,7 +96,7 @@ public class ZUIManager : Singleton<ZUIManager>
     {
         for (var i = 0; i < _dialogs.Count; i++)
         {
-            name = _dialogs[i].dialogName;
+            var name = _dialogs[i].dialogName;
             var siblingIndex = (_dialogs[i].transform).GetSiblingIndex();
             Debug.Log("dialog name : " + name + ", siblingIndex : " + siblingIndex);
         }
@@ -240,6 +240,7 @@ public class ZUIManager : Singleton<ZUIManager>
         if (ins == null)
         {
             Debug.LogWarning("Dialog load " + prefabName + " failed");
+            return null;
         }
 
         ZGameDialogBase dialog = ins.GetComponent<ZGameDialogBase>();
@@ -270,6 +271,10 @@ public class ZUIManager : Singleton<ZUIManager>
     {
         Debug.Log("Push: " + prefabName);
         ZGameDialogBase dialog = LoadDialogFromPrefab(prefabName);
+        if (dialog == null)
+        {
+            return null;
+        }
         dialog.dialogManager = this;
         dialog.dialogName = prefabName;
         //inform the top dialog that it will lose top
@@ -302,7 +307,6 @@ public class ZUIManager : Singleton<ZUIManager>
     /// </summary>
     public ZGameDialogBase InsertDialogBelow(ZGameDialogBase below, string prefabName)
     {
-        _dialogs.RemoveAt(FindDialogIndex(below));
         Debug.Log("Insert: " + prefabName);
         ZGameDialogBase dialog = LoadDialogFromPrefab(prefabName);
         dialog.dialogManager = this;
@@ -313,6 +317,7 @@ public class ZUIManager : Singleton<ZUIManager>
         {
             top.OnLoseTop(string.Empty);
         }
+        _dialogs.RemoveAt(FindDialogIndex(below));
 
         _dialogs.Add(dialog);
         _dialogs.Add(below);
