@@ -59,12 +59,12 @@ public class ZIapInfoScroll : ZComponentBase, IBeginDragHandler, IEndDragHandler
 
         float offsetHeight = Singleton<ZGameRuntime>.Instance.canvas.GetComponent<RectTransform>().rect.height;
 
-		// isDisplaying is set only once the animation finishes, so drags during the animation can
-		// start it again.
+		// isDisplaying is set as the animation starts, so drags during the animation do not start
+		// it again.
+		isDisplaying = true;
 		PlayAnimation(_openAnimName, () =>
 		{
 			InitContent();
-			isDisplaying = true;
 			_scrollRect.vertical = true;
 			_canvasGroup.blocksRaycasts = true;
 		});
@@ -94,9 +94,9 @@ public class ZIapInfoScroll : ZComponentBase, IBeginDragHandler, IEndDragHandler
 		if (!isDisplaying)
 			return;
 
+		isDisplaying = false;
 		PlayAnimation(_closeAnimName, () =>
 		{
-			isDisplaying = false;
 			_scrollRect.vertical = false;
 			// Closing resets the scroll to the top so it opens at the start next time.
 			_scrollRect.verticalNormalizedPosition = 1;
