@@ -48,7 +48,11 @@ public class ZFeatureVideoImage : ZFeatureViewItem
 	/// </summary>
 	public void onWatch()
     {
-        // _videoEntry is the entry chosen at the last refresh.
+        // _videoEntry is the entry chosen at the last refresh; when none was found, no video is asked for.
+        if (_videoEntry == null)
+        {
+            return;
+        }
         GetEventComp().Send(GameEvents.ZAdShowRewardVideoEvent.Create(false, ZAdLogic.ShowVideoReason.UNLOCK_IMAGE, _videoEntry.imageId));
     }
 }
