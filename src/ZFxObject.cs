@@ -40,10 +40,10 @@ public class ZFxObject : MonoBehaviour
     public void Play(bool loop = false)
     {
         gameObject.SetActive(true);
-        // Play can run before Init, so the systems are looked up here when needed.
+        // Play can run before Init, so Init runs here when needed, with the current parent as home.
         if (comps == null)
         {
-            comps = GetComponentsInChildren<ParticleSystem>();
+            Init(fxName, transform.parent);
         }
         for (int i = 0; i < comps.Length; i++)
         {
