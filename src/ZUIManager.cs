@@ -309,6 +309,10 @@ public class ZUIManager : Singleton<ZUIManager>
     {
         Debug.Log("Insert: " + prefabName);
         ZGameDialogBase dialog = LoadDialogFromPrefab(prefabName);
+        if (dialog == null)
+        {
+            return null;
+        }
         dialog.dialogManager = this;
         dialog.dialogName = prefabName;
         //inform the top dialog that it will lose top
