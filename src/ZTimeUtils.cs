@@ -14,7 +14,7 @@ public static class ZTimeUtils
     static DateTime localStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)); //ローカル1970年からの秒数
     private const int One_Hour_Second = 60 * 60;
     private const int One_Day_Second = One_Hour_Second * 24;
-    private static long m_ServerTime;
+    private static long m_ServerTimeOffset;
 
 
     public static DateTime LocalNow()
@@ -24,20 +24,20 @@ public static class ZTimeUtils
 
     public static void SyncServerTime(long time)
     {
-        m_ServerTime = time;
+        m_ServerTimeOffset = time - (long)DateTime.UtcNow.Subtract(epochStart).TotalSeconds;
     }
 
     /// <summary>
-    /// Ignores the value stored by SyncServerTime and counts seconds from an unspecified-kind 1970
-    /// to the local clock, so the result shifts with the device time zone.
+    /// Seconds since the UTC epoch on the device clock, moved by the offset SyncServerTime found to
+    /// the server's clock (none before a sync); the device time zone does not change it.
     /// </summary>
     public static long ServerTime
     {
         get
         {
-            var timeSpan = DateTime.Now.Subtract(new DateTime(1970, 1, 1, 0, 0, 0));
+            var timeSpan = DateTime.UtcNow.Subtract(epochStart);
 
-            return (long)timeSpan.TotalSeconds;
+            return (long)timeSpan.TotalSeconds + m_ServerTimeOffset;
         }
     }
 

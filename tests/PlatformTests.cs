@@ -175,3 +175,14 @@ public class PlatformTests
         Assert.EndsWith("host: quit\n", output.Replace("\r", ""));
     }
 }
+
+// The clock J31's rating cooldown rests on.
+public class ServerTimeTests
+{
+    [Fact]
+    public void ServerTimeRunsOnFromTheSyncedTime()
+    {
+        ZTimeUtils.SyncServerTime(1700000000);
+        Assert.InRange(ZTimeUtils.ServerTime, 1700000000, 1700000001);
+    }
+}
