@@ -94,11 +94,11 @@ public class ZTrackingProviderLoggly : IZTrackingProvider {
         JSONObject dictEvt = new JSONObject();
         if (dict != null)
         {
-            // Each value is stored with ToString into data, so a null value throws here; dictEvt
-            // stays empty.
+            // Each value is stored with ToString into data, a null value as null; dictEvt stays
+            // empty.
             foreach (KeyValuePair<string, object> kv in dict)
             {
-                dataCtx.SetField(kv.Key, kv.Value.ToString());
+                dataCtx.SetField(kv.Key, kv.Value == null ? null : kv.Value.ToString());
             }
         }
         dataObj.SetField("customeEventParams", dictEvt.ToString());

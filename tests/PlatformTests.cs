@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -184,5 +186,27 @@ public class ServerTimeTests
     {
         ZTimeUtils.SyncServerTime(1700000000);
         Assert.InRange(ZTimeUtils.ServerTime, 1700000000, 1700000001);
+    }
+}
+
+// The Loggly provider of J33 in this process: user data in place, its posts sent nowhere.
+[Collection("engine")]
+public class LogglyTests
+{
+    [Fact]
+    public void AnEventWithANullValueIsStillPosted()
+    {
+        FieldInfo runtime = typeof(Singleton<ZGameRuntime>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = runtime.GetValue(null);
+        UnityEngine.GameObject go = new UnityEngine.GameObject("ZGameRuntime");
+        go.SetActive(false);
+        typeof(ZGameRuntime).GetField("_userData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(go.AddComponent<ZGameRuntime>(), new ZUserData());
+        Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", "http://logs-01.loggly.com/=>http://127.0.0.1:1/");
+        try { new ZTrackingProviderLoggly().LogEvent("iap", 0f, new Dictionary<string, object> { { "transactionId", null } }); }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", null);
+            runtime.SetValue(null, old);
+        }
     }
 }
