@@ -48,6 +48,8 @@ public class ZWebSocketClient
 
         client.OnClose += (sender, e) =>
         {
+            // A socket that a later Connect replaced reports nothing and leaves the new one alone.
+            if (sender != client) return;
             // The client is dropped before reporting, so IsConnected is false inside the
             // disconnect callback and a reconnect from there builds a fresh socket.
             Close();
@@ -68,7 +70,7 @@ public class ZWebSocketClient
     {
         if (client != null)
         {
-            if (client.ReadyState == WebSocketState.Open)
+            if (client.ReadyState == WebSocketState.Open || client.ReadyState == WebSocketState.Connecting)
             {
                 client.Close();
             }
