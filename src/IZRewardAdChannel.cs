@@ -109,7 +109,7 @@ public class ZRewardAdChannelUnity : ZRewardAdChannelBase
     public override void Update()
     {
         // Reports "loaded" once per ready period; m_isLoaded is cleared again when an ad is shown.
-        if (!m_isLoaded && Advertisement.IsReady() && !Advertisement.isShowing)
+        if (!m_isLoaded && Advertisement.IsReady(m_adUnit.adUnitId) && !Advertisement.isShowing)
         {
             m_isLoaded = true;
             if (m_callback != null)

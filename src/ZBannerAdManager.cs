@@ -223,7 +223,8 @@ public class ZBannerAdManager : Singleton<ZBannerAdManager> {
 
     
     /// <summary>
-    /// Disposes every item and empties the list; m_currentAd and m_isShowing are left as they were.
+    /// Disposes every item, empties the list and drops m_currentAd; m_isShowing is left as it was,
+    /// so a banner that was wanted shows once a new item loads.
     /// </summary>
     public void Destroy() {
         for(int i = 0; i < m_admobBannerList.Count; i++)
@@ -231,5 +232,6 @@ public class ZBannerAdManager : Singleton<ZBannerAdManager> {
             m_admobBannerList[i].Dispose();
         }
         m_admobBannerList.Clear();
+        m_currentAd = null;
     }
 }

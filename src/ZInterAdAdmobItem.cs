@@ -80,6 +80,7 @@ public class ZInterAdAdmobItem : IZInterAdItem
             m_adInst.OnAdFailedToLoad -= AdInst_OnAdFailedToLoad;
             m_adInst.OnAdLoaded -= AdInst_OnAdLoaded;
             m_adInst.OnAdClosed -= AdInst_OnAdClosed;
+            m_adInst.OnAdLeavingApplication -= AdInst_OnAdLeavingApplication;
             m_adInst.Destroy();
         }
     }

@@ -185,9 +185,8 @@ public class ZInterAdManager : Singleton<ZInterAdManager>, IDisposable
 
     void CheckAutoCache()
     {
-        // TimeSpan.Minutes is only the 0–59 minute part, so gaps of an hour or more can read as
-        // short; a check of TotalMinutes would differ.
-        if ((System.DateTime.Now - lastCacheTime).Minutes >= MINUTES_INTERVAL_FOR_AUTOCACHE)
+        // TotalMinutes, so a gap of an hour or more also counts as long.
+        if ((System.DateTime.Now - lastCacheTime).TotalMinutes >= MINUTES_INTERVAL_FOR_AUTOCACHE)
         {
             CacheAds();
         }

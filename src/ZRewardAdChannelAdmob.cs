@@ -119,10 +119,9 @@ public class ZRewardAdChannelAdmob : ZRewardAdChannelBase
 
         UnityEngine.Debug.Log("ZRewardAdManager:ReloadAd, Load Reward by id: "+m_adUnit.adPartner+":"+m_adUnit.adUnitId);
         AdRequest request = new AdRequest.Builder().AddTestDevice("SIMULATOR").Build();
-        RewardBasedVideoAd.Instance.LoadAd(request, m_adUnit.adUnitId);
-        // Set after the request is made; a failure raised synchronously could be undone by this
-        // line.
+        // Set before the request is made, so a result raised at once clears it.
         m_bIsLoading = true;
+        RewardBasedVideoAd.Instance.LoadAd(request, m_adUnit.adUnitId);
     }
     public override bool Load()
     {

@@ -115,6 +115,7 @@ public class ZSocialManagerFB : Singleton<ZSocialManagerFB>
 	{
 		string query = string.Format ("id,name,picture.type(large)");
 		var param = new Dictionary<string, string>{{"fields", query}};
+		if (count.HasValue) param.Add("limit", count.Value.ToString());
 		FB.API("/me/friends", HttpMethod.GET, result => {
 			if (string.IsNullOrEmpty(result.Error)) {
 				IDictionary<string, object> resultDict = result.ResultDictionary;
