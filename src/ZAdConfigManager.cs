@@ -219,7 +219,7 @@ public class ZAdConfigManager : Singleton<ZAdConfigManager>
         }
 
         Debug.Log("Fetching Ad Config from server:" + AdConfigApiServer);
-        UnityWebRequest www = CreateUnityWebRequest(AdConfigApiServer, param);
+        using UnityWebRequest www = CreateUnityWebRequest(AdConfigApiServer, param);
         yield return www.Send();
 
         // On any failure or rejection the local config and the mediation config stay as they were.

@@ -45,7 +45,7 @@ public class ZLoginLogic : ZLogicBase
 	IEnumerator _Login() {
 		string server = ZGameConfig.LoginServerAddress;
         Debug.Log(CreateLoginContent());
-		UnityWebRequest www = CreateUnityWebRequest(server, CreateLoginContent());
+		using UnityWebRequest www = CreateUnityWebRequest(server, CreateLoginContent());
 		// Only network and HTTP errors are reported here; a malformed reply is caught below so
 		// that a bad payload leaves the current settings in place.
 		yield return www.Send();

@@ -34,7 +34,7 @@ public class ZNetworkHttpRequest
 
     public IEnumerator DoRequest()
     {
-        var www = CreateUnityWebRequest(mUrl, mParam);
+        using var www = CreateUnityWebRequest(mUrl, mParam);
 
         // Must run through StartCoroutine; the yield suspends until the request completes, so the
         // checks below see the final status.

@@ -34,7 +34,7 @@ public class ZTrackingProviderLoggly : IZTrackingProvider {
 	public IEnumerator SendData(WWWForm form) {
 		string lurl = "http://logs-01.loggly.com/inputs/YOUR_LOGGLY_TOKEN/tag/GameAnaly/";
 
-		WWW sendLog = new WWW(lurl, form.data);
+		using WWW sendLog = new WWW(lurl, form.data);
 		yield return sendLog;
 	}
 

@@ -103,7 +103,7 @@ namespace UnityEngine
     }
 
     /// <summary>The old web call: POSTs at once; a coroutine yielding it waits until the response is in.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly Task<WebTransport.Response> _task;
 
@@ -123,6 +123,8 @@ namespace UnityEngine
 
         /// <summary>Escapes for a URL query as a form does: space becomes '+', others %XX.</summary>
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+
+        public void Dispose() { }
     }
 }
 
@@ -155,7 +157,7 @@ namespace UnityEngine.Networking
         public override bool isDone { get { return _task.IsCompleted; } }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbPOST = "POST";
 
@@ -192,5 +194,7 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get { return Done?.networkError ?? false; } }
         public bool isHttpError { get { WebTransport.Response r = Done; return r != null && !r.networkError && r.code >= 400; } }
         public string error { get { return Done?.error; } }
+
+        public void Dispose() { }
     }
 }
