@@ -185,7 +185,7 @@ public class ZInterAdManager : Singleton<ZInterAdManager>, IDisposable
 
     void CheckAutoCache()
     {
-        // TotalMinutes, so a gap of an hour or more also counts as long.
+        // TotalMinutes counts the whole gap, so one of an hour or more also reads as long.
         if ((System.DateTime.Now - lastCacheTime).TotalMinutes >= MINUTES_INTERVAL_FOR_AUTOCACHE)
         {
             CacheAds();
