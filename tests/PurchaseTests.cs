@@ -140,6 +140,19 @@ public class PurchaseEngineTests
     }
 
     [Fact]
+    public void TwoPayoutsOfOneProductFinishOneAfterTheOtherAndCompleteTheSession()
+    {
+        ZIAP.ZPayoutCollection session = new ZIAP.ZPayoutCollection(ZIAP.ZIAPEntrance.RESTORE);
+        session.AddPayout(Week, null, UnityEngine.Purchasing.ProductType.Consumable);
+        session.AddPayout(Week, null, UnityEngine.Purchasing.ProductType.Consumable);
+        session.FinishPayoutByProductId(Week, ZIAP.ZIAPError.NONE, "a");
+        Assert.False(session.isFinished());
+        session.FinishPayoutByProductId(Week, ZIAP.ZIAPError.NONE, "b");
+        Assert.True(session.isFinished());
+        Assert.Equal("a", session.all[0].data);
+    }
+
+    [Fact]
     public void TheVerifyServerRefusesAStoredReceiptAndNothingUnlocks()
     {
         HostRun host = new HostRun();

@@ -105,14 +105,14 @@ namespace ZIAP
         }
 
         /// <summary>
-        /// Finishes the first payout with a matching product id, even one already finished. With
-        /// two payouts for the same product, the second is never reached.
+        /// Finishes the first unfinished payout with a matching product id, so two payouts for the
+        /// same product are finished one after the other.
         /// </summary>
         public void FinishPayoutByProductId(string productId, ZIAPError error, string data)
         {
             for (int i = 0; i < _payouts.Count; i++)
             {
-                if (_payouts[i].productId == productId)
+                if (_payouts[i].productId == productId && !_payouts[i].IsFinished())
                 {
                     _payouts[i].Finish(error, data);
                     Debug.LogFormat("[IAP] finish one payout with productId {0}({1}) to collection", productId, _payouts[i].transactionId);
