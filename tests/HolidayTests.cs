@@ -58,18 +58,10 @@ public class HolidayTests
         Assert.Contains("Pages/Mine/contentNode/List/Viewport/Content/ItemPrefab1(Clone)/Left/Mask/Icon texture=16x16", mine);
     }
 
-    static void InDataDir(string dir, Action action)
-    {
-        string old = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        try { action(); }
-        finally { Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", old); }
-    }
-
     /// <summary>The saved event progress set to a countdown started that many seconds ago, 4 unlocked and 3 opened.</summary>
     static void StartedAgo(HostRun host, int seconds)
     {
-        InDataDir(host.DataDir, () =>
+        PurchaseEngineTests.InDataDir(host.DataDir, () =>
         {
             ZUserData user = new ZUserData();
             Assert.True(user.LoadFromFile());
